@@ -428,7 +428,7 @@ namespace Briberen
             Protocol.GetTimeCounter--;
             if (Protocol.GetTimeCounter == 0)
             {
-                Protocol.BuildTxPkg(ref TxPkg, ref TxBuf, Protocol.ckGetTime, 0, 0);
+                Protocol.BuildTxPkg(ref TxPkg, ref TxBuf, Protocol.GET_TIME, 0, 0);
                 if (hCom != null) hCom.Answer = TxBuf;
             }
 
@@ -466,7 +466,7 @@ namespace Briberen
         void m_panel_EBtnUnitsClick(object sender, EventArgs e)
         {
             deviceState.NeedKey = true;
-            deviceState.KeyCode = Protocol.kcCell;
+            deviceState.KeyCode = Protocol.KEY_UNITS;
             deviceState.IsMax = false;
             ShowCellsSettings();
         }
@@ -474,7 +474,7 @@ namespace Briberen
         void m_panel_EBtnRelayClick(object sender, EventArgs e)
         {
             deviceState.NeedKey = true;
-            deviceState.KeyCode = Protocol.kcThresh;
+            deviceState.KeyCode = Protocol.KEY_RELAY;
             deviceState.IsMax = false;
             ShowRelaySettings();
         }
@@ -482,14 +482,14 @@ namespace Briberen
         void m_panel_EBtnModeClick(object sender, EventArgs e)
         {
             deviceState.NeedKey = true;
-            deviceState.KeyCode = Protocol.kcMode;
+            deviceState.KeyCode = Protocol.KEY_MODE;
             deviceState.IsMax = false;
         }
 
         void m_panel_EBtnMenuClick(object sender, EventArgs e)
         {
             deviceState.NeedKey = true;
-            deviceState.KeyCode = Protocol.kcMenu;
+            deviceState.KeyCode = Protocol.KEY_MENU;
             deviceState.IsMax = false;
             ShowMenuSettings();
         }
@@ -497,7 +497,7 @@ namespace Briberen
         void m_panel_EBtnMaxClick(object sender, EventArgs e)
         {
             deviceState.NeedKey = true;
-            deviceState.KeyCode = Protocol.kcPeak;
+            deviceState.KeyCode = Protocol.KEY_MAX;
         }
 
         /// <summary>
@@ -507,7 +507,7 @@ namespace Briberen
         void m_panel_EBtnLinUpClick(object sender, EventArgs e)
         {
             deviceState.NeedKey = true;
-            deviceState.KeyCode = Protocol.kcLinUp;
+            deviceState.KeyCode = Protocol.KEY_LINUP;
             deviceState.GetLinState = false;
             isReadyMain = false;
             deviceState.IsMax = false;
@@ -516,7 +516,7 @@ namespace Briberen
         void m_panel_EBtnLinDnClick(object sender, EventArgs e)
         {
             deviceState.NeedKey = true;
-            deviceState.KeyCode = Protocol.kcLinDn;
+            deviceState.KeyCode = Protocol.KEY_LINDN;
             deviceState.GetLinState = false;
             isReadyMain = false;
             deviceState.IsMax = false;
@@ -525,7 +525,7 @@ namespace Briberen
         void m_panel_EBtnEscClick(object sender, EventArgs e)
         {
             deviceState.NeedKey = true;
-            deviceState.KeyCode = Protocol.kcEscape;
+            deviceState.KeyCode = Protocol.KEY_ESC;
             deviceState.IsMax = false;
         }
 
@@ -536,7 +536,7 @@ namespace Briberen
         void m_panel_EBtn0Click(object sender, EventArgs e)
         {
             deviceState.NeedKey = true;
-            deviceState.KeyCode = Protocol.kcNum0;
+            deviceState.KeyCode = Protocol.KEY_NULL;
             deviceState.GetZeroState = false;
             isReadyMain = false;
             deviceState.IsMax = false;
@@ -573,7 +573,7 @@ namespace Briberen
             int ci, cj;
             switch (RxPkg.Cmd)
             {
-                case Protocol.ckGetData:
+                case Protocol.GET_VALUE:
                     if (isReadyMain)
                     {
                         // A reading is converted only after the parameters of the active scale
@@ -599,7 +599,7 @@ namespace Briberen
                         deviceState.Counter = RxPkg.Counter;
                     }
                     break;
-                case Protocol.ckGetMax:
+                case Protocol.GET_MAX:
                     if (isReadyMain)
                     {
                         // This checks the stored scale for the active cell, but the conversion
@@ -620,29 +620,29 @@ namespace Briberen
                         deviceState.IsMax = RxPkg.Param1 != 0;
                     }
                     break;
-                case Protocol.ckGetBase:
+                case Protocol.GET_BASE:
                     if (RxPkg.Param4 != 0)
                     {
                         deviceState.Base = RxPkg.Param4;
                         deviceState.GetBase = true;
                     }
                     break;
-                case Protocol.ckGetZero:
+                case Protocol.GET_0_STATE:
                     deviceState.ZeroState = RxPkg.Param4;
                     deviceState.GetZeroState = true;
                     break;
-                case Protocol.ckGetLin:
+                case Protocol.GET_LIN_STATE:
                     deviceState.LinState = RxPkg.Param4;
                     deviceState.GetLinState = true;
                     break;
-                case Protocol.ckGetTime:
+                case Protocol.GET_TIME:
                     deviceState.Time = RxPkg.Param4;
                     // Time0 is moved back so that TickCount - Time0 shows the device's own running
                     // time on the panel.
                     Protocol.Time0 = Environment.TickCount - deviceState.Time;
                     deviceState.GetTime = true;
                     break;
-                case Protocol.ckGetCellCount:
+                case Protocol.GET_CELL_C:
                     // A count of zero or less is ignored, so GetCellCount stays false and
                     // PrepareAnswer keeps asking. Every per-cell array is reallocated here, and
                     // each cell starts as not-read and as already-written, so nothing is written
@@ -666,7 +666,7 @@ namespace Briberen
                         }
                     }
                     break;
-                case Protocol.ckGetCellNum:
+                case Protocol.GET_CELL_N:
                     // CellNum is narrowed to a byte. It is not checked against CellCount, so a
                     // number out of range would make later GetCells[CellNum] lookups throw.
                     if (RxPkg.Param4 >= 0)
@@ -675,7 +675,7 @@ namespace Briberen
                         deviceState.GetCellNum = true;
                     }
                     break;
-                case Protocol.ckGetCell:
+                case Protocol.GET_CELL:
                     // The scale word packs the fields as units in bits 24-31, type in bits 16-23
                     // and scale in bits 0-15. For example, 0x0170_01F4 gives units 1, type 0x70
                     // and scale 500. PrepareAnswer builds the same layout when writing.
@@ -699,7 +699,7 @@ namespace Briberen
                         }
                     }
                     break;
-                case Protocol.ckSetCell:
+                case Protocol.SET_CELL:
                     if (RxPkg.Param1 >= 0 && RxPkg.Param1 < deviceState.CellCount)
                     {
                         int scale = RxPkg.Param4 & 0xFFFF;
@@ -717,7 +717,7 @@ namespace Briberen
                         }
                     }
                     break;
-                case Protocol.ckSetCellNum:
+                case Protocol.SET_CELL_N:
                     // Switching the active scale invalidates everything tied to it. The main
                     // block, linearisation points and relay thresholds are all re-read for the new
                     // scale, and the order of these resets decides what PrepareAnswer asks for
@@ -745,7 +745,7 @@ namespace Briberen
                         deviceState.GetRele2 = false;
                     }
                     break;
-                case Protocol.ckGetLinCount:
+                case Protocol.GET_LIN_CNT:
                     // Every linearisation array is reallocated to the reported size. Points start
                     // as not-read and already-written. Nominals holds a pattern only for 5, 9 or
                     // 19 points and is empty for any other count.
@@ -765,61 +765,61 @@ namespace Briberen
                         deviceState.Nominals = GetNominals(deviceState.LinCount);
                     }
                     break;
-                case Protocol.ckGetLinPoint:
+                case Protocol.GET_LIN:
                     if (RxPkg.Param1 >= 0 && RxPkg.Param1 < deviceState.LinCount)
                     {
                         deviceState.LinPoints[RxPkg.Param1] = RxPkg.Param4;
                         deviceState.GetLinPoints[RxPkg.Param1] = true;
                     }
                     break;
-                case Protocol.ckSetLinPoint:
+                case Protocol.SET_LIN:
                     if (RxPkg.Param1 >= 0 && RxPkg.Param1 < deviceState.LinCount)
                     {
                         deviceState.LinPoints[RxPkg.Param1] = RxPkg.Param4;
                         deviceState.SetLinPoints[RxPkg.Param1] = true;
                     }
                     break;
-                case Protocol.ckGetRele1:        
+                case Protocol.GET_RELE1:        
                     deviceState.Rele1 = RxPkg.Param4;
                     deviceState.Rele1En = (RxPkg.Param1 == 1);
                     deviceState.GetRele1 = true;
                     break;
-                case Protocol.ckGetRele2:
+                case Protocol.GET_RELE2:
                     deviceState.Rele2 = RxPkg.Param4;
                     deviceState.Rele2En = (RxPkg.Param1 == 1);
                     deviceState.GetRele2 = true;
                     break;
-                case Protocol.ckSetRele1:
+                case Protocol.SET_RELE1:
                     deviceState.Rele1 = RxPkg.Param4;
                     deviceState.Rele1En = (RxPkg.Param1 == 1);
                     deviceState.SetRele1 = true;
                     break;
-                case Protocol.ckSetRele2:
+                case Protocol.SET_RELE2:
                     deviceState.Rele2 = RxPkg.Param4;
                     deviceState.Rele2En = (RxPkg.Param1 == 1);
                     deviceState.SetRele2 = true;
                     break;
-                case Protocol.ckGetSerialNum:
+                case Protocol.GET_SER_NUM:
                     deviceState.SerialNum = RxPkg.Param4;
                     deviceState.GetSerialNum = true;
                     break;
-                case Protocol.ckGetFirmware:
+                case Protocol.GET_FIRMWARE:
                     deviceState.FirmWare = RxPkg.Param4;
                     deviceState.GetFirmWare = true;
                     break;
-                case Protocol.ckGetSettingsFilter:
+                case Protocol.GET_FILTER:
                     deviceState.FilterState = (RxPkg.Param4 == 0) ? false : true;
                     deviceState.GetFilterState = true;
                     break;
-                case Protocol.ckGetSettingsLight:
+                case Protocol.GET_LIGHT:
                     deviceState.LightState = RxPkg.Param4;
                     deviceState.GetLightState = true;
                     break;
-                case Protocol.ckSetSettingsFilter:
+                case Protocol.SET_FILTER:
                     deviceState.FilterState = (RxPkg.Param4 == 0) ? false : true;
                     deviceState.SetFilterState = true;
                     break;
-                case Protocol.ckSetSettingsLight:
+                case Protocol.SET_LIGHT:
                     deviceState.LightState = RxPkg.Param4;
                     deviceState.SetLightState = true;
                     break;
@@ -852,7 +852,7 @@ namespace Briberen
         {
             if (deviceState.NeedKey)
             {
-                c = Protocol.ckKey;
+                c = Protocol.SET_KEY;
                 p4 = deviceState.KeyCode;
                 p1 = 0;
                 deviceState.NeedKey = false;
@@ -865,7 +865,7 @@ namespace Briberen
                 // получить базу - не производить другие команды пока не получишь базу
                 if (!deviceState.GetBase)
                 {
-                    c = Protocol.ckGetBase;
+                    c = Protocol.GET_BASE;
                     p4 = 0;
                     p1 = 0;
                     return;
@@ -873,7 +873,7 @@ namespace Briberen
                 // получить количество шкал - не производить другие команды пока не получишь 
                 if (!deviceState.GetCellCount)
                 {
-                    c = Protocol.ckGetCellCount;
+                    c = Protocol.GET_CELL_C;
                     p4 = 0;
                     p1 = 0;
                     return;
@@ -881,7 +881,7 @@ namespace Briberen
                 // получить текущую шкалу - не производить другие команды пока не получишь
                 if (!deviceState.GetCellNum)
                 {
-                    c = Protocol.ckGetCellNum;
+                    c = Protocol.GET_CELL_N;
                     p4 = 0;
                     p1 = 0;
                     return;
@@ -889,7 +889,7 @@ namespace Briberen
                 // получить параметры текущей шкалы
                 if (deviceState.GetCellCount && deviceState.GetCellNum && !deviceState.GetCells[deviceState.CellNum])
                 {
-                    c = Protocol.ckGetCell;
+                    c = Protocol.GET_CELL;
                     p4 = 0;
                     p1 = deviceState.CellNum;
                     return;
@@ -897,7 +897,7 @@ namespace Briberen
                 // получить состояние ноля
                 if (!deviceState.GetZeroState)
                 {
-                    c = Protocol.ckGetZero;
+                    c = Protocol.GET_0_STATE;
                     p4 = 0;
                     p1 = 0;
                     return;
@@ -905,7 +905,7 @@ namespace Briberen
                 // получить состояние линеаризации
                 if (!deviceState.GetLinState)
                 {
-                    c = Protocol.ckGetLin;
+                    c = Protocol.GET_LIN_STATE;
                     p4 = 0;
                     p1 = 0;
                     return;
@@ -913,7 +913,7 @@ namespace Briberen
                 // получить время
                 if (!deviceState.GetTime)
                 {
-                    c = Protocol.ckGetTime;
+                    c = Protocol.GET_TIME;
                     p4 = 0;
                     p1 = 0;
                     return;
@@ -921,7 +921,7 @@ namespace Briberen
                 // получить светодиод
                 if (!deviceState.GetLightState)
                 {
-                    c = Protocol.ckGetSettingsLight;
+                    c = Protocol.GET_LIGHT;
                     p4 = 0;
                     p1 = 0;
                     return;
@@ -929,7 +929,7 @@ namespace Briberen
                 // получить фильтр
                 if (!deviceState.GetFilterState)
                 {
-                    c = Protocol.ckGetSettingsFilter;
+                    c = Protocol.GET_FILTER;
                     p4 = 0;
                     p1 = 0;
                     return;
@@ -937,7 +937,7 @@ namespace Briberen
                 // записать светодиод
                 if (!deviceState.SetLightState)
                 {
-                    c = Protocol.ckSetSettingsLight;
+                    c = Protocol.SET_LIGHT;
                     p4 = deviceState.LightState;
                     p1 = 0;
                     return;
@@ -945,7 +945,7 @@ namespace Briberen
                 // записать фильтр
                 if (!deviceState.SetFilterState)
                 {
-                    c = Protocol.ckSetSettingsFilter;
+                    c = Protocol.SET_FILTER;
                     p4 = (deviceState.FilterState) ? 1 : 0;
                     p1 = 0;
                     return;
@@ -960,7 +960,7 @@ namespace Briberen
                 // получить количество уставок
                 if (!deviceState.GetLinCount) 
                 {
-                    c = Protocol.ckGetLinCount;
+                    c = Protocol.GET_LIN_CNT;
                     p4 = 0;
                     p1 = 0;
                     return;
@@ -970,7 +970,7 @@ namespace Briberen
                 {
                     if (!deviceState.GetLinPoints[j])
                     {
-                        c = Protocol.ckGetLinPoint;
+                        c = Protocol.GET_LIN;
                         p4 = 0;
                         p1 = j;
                         return;
@@ -992,7 +992,7 @@ namespace Briberen
                         {
                             if (!deviceState.GetCells[i])
                             {
-                                c = Protocol.ckGetCell;
+                                c = Protocol.GET_CELL;
                                 p4 = 0;
                                 p1 = i;
                                 return;
@@ -1005,14 +1005,14 @@ namespace Briberen
                 {
                     if (!deviceState.GetRele1)
                     {
-                        c = Protocol.ckGetRele1;
+                        c = Protocol.GET_RELE1;
                         p4 = 0;
                         p1 = 0;
                         return;
                     }
                     if (!deviceState.GetRele2)
                     {
-                        c = Protocol.ckGetRele2;
+                        c = Protocol.GET_RELE2;
                         p4 = 0;
                         p1 = 0;
                         return;
@@ -1024,14 +1024,14 @@ namespace Briberen
                 {
                     if (!deviceState.GetSerialNum)
                     {
-                        c = Protocol.ckGetSerialNum;
+                        c = Protocol.GET_SER_NUM;
                         p4 = 0;
                         p1 = 0;
                         return;
                     }
                     if (!deviceState.GetFirmWare)
                     {
-                        c = Protocol.ckGetFirmware;
+                        c = Protocol.GET_FIRMWARE;
                         p4 = 0;
                         p1 = 0;
                         return;
@@ -1047,7 +1047,7 @@ namespace Briberen
                 // номер шкалы
                 if (!deviceState.SetCellNum)
                 {
-                    c = Protocol.ckSetCellNum;
+                    c = Protocol.SET_CELL_N;
                     p4 = deviceState.CellNum;
                     p1 = 0;
                     return;
@@ -1071,7 +1071,7 @@ namespace Briberen
                             cint += ctype;
                             cint <<= 16;
                             cint += cscale;
-                            c = Protocol.ckSetCell;
+                            c = Protocol.SET_CELL;
                             p4 = cint;
                             p1 = i;
                             return;
@@ -1086,7 +1086,7 @@ namespace Briberen
                 // если не получено количество уставок - запросить
                 if (!deviceState.GetLinCount)
                 {
-                    c = Protocol.ckGetLinCount;
+                    c = Protocol.GET_LIN_CNT;
                     p4 = 0;
                     p1 = 0;
                     return;
@@ -1096,7 +1096,7 @@ namespace Briberen
                 {
                     if (!deviceState.SetLinPoints[j])
                     {
-                        c = Protocol.ckSetLinPoint;
+                        c = Protocol.SET_LIN;
                         p4 = deviceState.LinPoints[j];
                         p1 = j;
                         return;
@@ -1110,14 +1110,14 @@ namespace Briberen
             {
                 if (!deviceState.SetRele1)
                 {
-                    c = Protocol.ckSetRele1;
+                    c = Protocol.SET_RELE1;
                     p4 = deviceState.Rele1;
                     p1 = deviceState.Rele1En ? (byte)1 : (byte)0;
                     return;
                 }
                 if (!deviceState.SetRele2)
                 {
-                    c = Protocol.ckSetRele2;
+                    c = Protocol.SET_RELE2;
                     p4 = deviceState.Rele2;
                     p1 = deviceState.Rele2En ? (byte)1 : (byte)0;
                     return;
@@ -1125,7 +1125,7 @@ namespace Briberen
                 isReadySetRele = true;
             }
             // нет команд - общий опрос
-            c = Protocol.ckGetData;
+            c = Protocol.GET_VALUE;
             p4 = 0;
             p1 = 0;
         }

@@ -609,7 +609,7 @@ namespace Briberen
                 // Cell details are shown only for display or print cell types with a non-zero
                 // scale; every other case shows "ADC Decimal" while connected and blanks the label
                 // otherwise.
-                if ((CellType == Protocol.CO_DISP) || (CellType == Protocol.CO_PRN))
+                if ((CellType == Protocol.CELL_TYPE_C) || (CellType == Protocol.CELL_TYPE_P))
                 {
                     if (Scale != 0)
                     {
@@ -725,15 +725,15 @@ namespace Briberen
                     // the dot, then integer digits. Every glyph in ilFigures shares one width, and
                     // ilSigns has its own.
                     xpos -= ilFigures.ImageSize.Width;
-                    if (m_cellunit == Protocol.UNIT_N)
+                    if (m_cellunit == Protocol.CELL_UNIT_N)
                     {
                         NumberG.DrawImage(ilFigures.Images[FIG_N], xpos, 0);
                     }
-                    else if (m_cellunit == Protocol.UNIT_KG)
+                    else if (m_cellunit == Protocol.CELL_UNIT_KG)
                     {
                         NumberG.DrawImage(ilFigures.Images[FIG_KG], xpos, 0);
                     }
-                    else if (m_cellunit == Protocol.UNIT_T)
+                    else if (m_cellunit == Protocol.CELL_UNIT_T)
                     {
                         NumberG.DrawImage(ilFigures.Images[FIG_T], xpos, 0);
                     }
@@ -809,10 +809,10 @@ namespace Briberen
             //Zero
             switch (ZeroState)
             {
-                case Protocol.ZS_NOTACTIVE:
+                case Protocol.ZERO_STATE_DIS:
                     pbZeroState.Visible = false;
                     break;
-                case Protocol.ZS_ACTIVE:
+                case Protocol.ZERO_STATE_EN:
                     pbZeroState.Visible = true;
                     break;
             }
@@ -822,17 +822,17 @@ namespace Briberen
             {
                 // Positive and negative linearity pictures sit at the same spot; switching from
                 // one to the other hides neither, and BringToFront puts the new one on top.
-                case Protocol.LS_NOTACTIVE:
+                case Protocol.LIN_STATE_DIS:
                     pbLinUp.Visible = false;
                     pbLinDn.Visible = false;
                     break;
 
-                case Protocol.LS_POSITIVE:
+                case Protocol.LIN_STATE_UP:
                     pbLinUp.Visible = true;
                     pbLinUp.BringToFront();
                     break;
 
-                case Protocol.LS_NEGATIVE:
+                case Protocol.LIN_STATE_DN:
                     pbLinDn.Visible = true;
                     pbLinDn.BringToFront();
                     break;

@@ -237,9 +237,15 @@ namespace DiagramGDI {
 
 
         public void AddSeries(PointF[] points) {
+            foreach (PointF p in points) {
+                AddPoint(p);
+            }
         }
 
         public void AddSeries(float[] Xpoints, float[] Ypoints) {
+            for (int i = 0; i < Xpoints.Length; i++) {
+                AddPoint(Xpoints[i], Ypoints[i]);
+            }
         }
 
         Point GlobalToLocal(RectangleF globalClip, Rectangle localClip, PointF globalP) {
