@@ -10,7 +10,7 @@ namespace Briberen
         /// Główny punkt wejścia dla aplikacji.
         /// </summary>
         [STAThread]
-        static void Main()
+        static void Main(string[] args)
         {
             string Mname = "evredorisrunning";
             bool res = false;
@@ -26,7 +26,10 @@ namespace Briberen
 
             Application.EnableVisualStyles();
             Application.SetCompatibleTextRenderingDefault(false);
-            Application.Run(new FormMain());
+            if (args.Length > 0 && args[0] == "statmng")
+                Application.Run(new Form1());
+            else
+                Application.Run(new FormMain());
 
             // Closed only after Run returns, so the name stays held while the main window is open.
             m.Close();
