@@ -70,19 +70,24 @@ static void check_terminated(void)
         pthread_exit(NULL);
 }
 
+/* Numbers are handed out in turn, so a closed handle that a thread still holds is not soon reused. */
 static int new_handle(enum kind kind)
 {
+    static int last;
     pthread_mutex_lock(&lock);
-    for (int h = 1; h < MAX_HANDLES; h++)
-        if (!table[h] || table[h]->kind == K_FREE) {
-            if (!table[h])
-                table[h] = malloc(sizeof(handle));
-            memset(table[h], 0, sizeof(handle));
-            table[h]->kind = kind;
-            table[h]->fd = -1;
-            pthread_mutex_unlock(&lock);
-            return h;
-        }
+    for (int i = 1; i < MAX_HANDLES; i++) {
+        int h = (last + i) % MAX_HANDLES;
+        if (h == 0 || (table[h] && table[h]->kind != K_FREE))
+            continue;
+        last = h;
+        if (!table[h])
+            table[h] = malloc(sizeof(handle));
+        memset(table[h], 0, sizeof(handle));
+        table[h]->kind = kind;
+        table[h]->fd = -1;
+        pthread_mutex_unlock(&lock);
+        return h;
+    }
     pthread_mutex_unlock(&lock);
     return INVALID_HANDLE_VALUE;
 }
