@@ -1,0 +1,218 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Threading;
+using System.Windows.Forms;
+using NUnit.Framework;
+
+namespace Briberen.Tests
+{
+    /// <summary>
+    /// A pseudo-terminal pair from socat: the program opens End (as COM1), the test writes to and
+    /// reads from the other end.
+    /// </summary>
+    class PtyPair : IDisposable
+    {
+        public readonly string End = Path.GetTempFileName();
+        readonly string other = Path.GetTempFileName();
+        Process socat;
+        FileStream input, output;
+        Thread reader;
+        List<byte> received = new List<byte>();
+
+        public PtyPair()
+        {
+            File.Delete(End);
+            File.Delete(other);
+            socat = Process.Start("socat", "pty,raw,echo=0,link=" + End + " pty,raw,echo=0,link=" + other);
+            Assert.IsTrue(Helpers.Pump(() => File.Exists(End) && File.Exists(other), 5000), "socat's links");
+            // One stream a direction: a FileStream's buffer is not shared safely by two threads.
+            input = new FileStream(other, FileMode.Open, FileAccess.Read, FileShare.ReadWrite);
+            output = new FileStream(other, FileMode.Open, FileAccess.Write, FileShare.ReadWrite);
+            reader = new Thread(() =>
+            {
+                byte[] buf = new byte[256];
+                int n;
+                try
+                {
+                    while ((n = input.Read(buf, 0, buf.Length)) > 0)
+                        lock (received) received.AddRange(buf.Take(n));
+                }
+                catch (Exception) { }
+            });
+            reader.IsBackground = true;
+            reader.Start();
+            Helpers.UsePorts(End);
+        }
+
+        public void Write(params byte[] bytes)
+        {
+            output.Write(bytes, 0, bytes.Length);
+            output.Flush();
+        }
+
+        public byte[] Received
+        {
+            get { lock (received) return received.ToArray(); }
+        }
+
+        public void Dispose()
+        {
+            socat.Kill();
+            socat.WaitForExit();
+            input.Dispose();
+            output.Dispose();
+        }
+    }
+
+    /// <summary>
+    /// RS232's public calls on a pseudo-terminal (J16).
+    /// </summary>
+    [TestFixture]
+    public class RS232Tests
+    {
+        PtyPair pty;
+        RS232 rs;
+        List<byte[]> packets;
+
+        [SetUp]
+        public void Open()
+        {
+            pty = new PtyPair();
+            packets = new List<byte[]>();
+        }
+
+        [TearDown]
+        public void Close()
+        {
+            if (rs != null) rs.Disconnect();
+            rs = null;
+            pty.Dispose();
+        }
+
+        void Listen(RS232 port)
+        {
+            rs = port;
+            rs.ERxComplete += (s, p, buf) => { lock (packets) packets.Add((byte[])buf.Clone()); };
+        }
+
+        int Count
+        {
+            get { lock (packets) return packets.Count; }
+        }
+
+        static byte[] Frame(byte id, byte cmd)
+        {
+            byte[] f = { id, cmd, 1, 2, 3, 4, 5, 0 };
+            f[7] = RS232.CalcCRC(f);
+            return f;
+        }
+
+        [Test]
+        public void PacketsReachERxCompleteAndTheAnswerGoesBackAfterEach()
+        {
+            Listen(new RS232());
+            Assert.AreEqual(1, rs.Connect());
+            Assert.AreEqual("COM1", rs.Port);
+            rs.Answer = new byte[] { 7, 8, 9 };
+            pty.Write(0xFF, 1, 2, 3, 4, 5, 6, 7);
+            Assert.IsTrue(Helpers.Pump(() => Count == 1 && pty.Received.Length == 3, 3000));
+            Assert.IsTrue(rs.IsConnect);
+            pty.Write(0xFF, 9, 9, 9, 9, 9, 9, 9);
+            Assert.IsTrue(Helpers.Pump(() => Count == 2 && pty.Received.Length == 6, 3000));
+            Assert.AreEqual(new byte[] { 0xFF, 1, 2, 3, 4, 5, 6, 7 }, packets[0]);
+            Assert.AreEqual(new byte[] { 7, 8, 9, 7, 8, 9 }, pty.Received);
+        }
+
+        [Test]
+        public void ByOneFalseReadsTheWholeQueueAtOnce()
+        {
+            Listen(new RS232());
+            rs.ByOne = false;
+            Assert.AreEqual(1, rs.Connect());
+            rs.Answer = new byte[] { 1 };
+            pty.Write(0xFF, 1, 1, 1, 1, 1, 1, 1, 0xFF, 2, 2, 2, 2, 2, 2, 2);
+            Assert.IsTrue(Helpers.Pump(() => Count == 2 && pty.Received.Length == 2, 3000), Count + " " + pty.Received.Length);
+            Assert.AreEqual(2, packets[1][1]);
+        }
+
+        [Test]
+        public void BadHeadersAndChecksumsAreDropped()
+        {
+            // The device's settings, as ASTMDyna opens the port: Id 100 and the checksum.
+            Listen(new RS232(10, 57600, 8, 0, 0, 8, 100, 0, true, false, true));
+            Assert.AreEqual(1, rs.Connect());
+            byte[] bad = Frame(100, 1);
+            bad[7]++;
+            pty.Write(Frame(99, 1));
+            pty.Write(bad);
+            pty.Write(Frame(100, 2));
+            Assert.IsTrue(Helpers.Pump(() => Count == 1, 3000));
+            Helpers.Pump(300);
+            Assert.AreEqual(1, Count);
+            Assert.AreEqual(Frame(100, 2), packets[0]);
+        }
+
+        [Test]
+        public void ConnectWithNoPortGivesZero()
+        {
+            Helpers.UsePorts("/nonexistent/com1");
+            RS232 none = new RS232();
+            Assert.AreEqual(0, none.Connect());
+            Assert.AreEqual("", none.Port);
+        }
+
+        [Test]
+        public void DisconnectStopsTheReadingThread()
+        {
+            Listen(new RS232());
+            bool? state = null;
+            rs.EConnect += (s, p, connected) => state = connected;
+            Assert.AreEqual(1, rs.Connect());
+            pty.Write(0xFF, 1, 2, 3, 4, 5, 6, 7);
+            Assert.IsTrue(Helpers.Pump(() => Count == 1, 3000));
+            rs.Disconnect();
+            Assert.AreEqual(false, state);
+            Assert.IsFalse(rs.IsConnect);
+            pty.Write(0xFF, 1, 2, 3, 4, 5, 6, 7);
+            Helpers.Pump(500);
+            Assert.AreEqual(1, Count);
+        }
+    }
+
+    /// <summary>
+    /// The StatMng serial test window through its own button (J14).
+    /// </summary>
+    [TestFixture]
+    public class StatMngTests
+    {
+        [Test]
+        public void ItsButtonOpensThePortAndEachPacketIsShownAndAnswered()
+        {
+            using (PtyPair pty = new PtyPair())
+            {
+                Form1 form = new Form1();
+                form.Show();
+                Label time = Helpers.Field<Label>(form, "label1");
+                PictureBox picture = Helpers.Field<PictureBox>(form, "pictureBox1");
+                List<string> messages = Helpers.WithDialogs(
+                    () => Helpers.Field<Button>(form, "btn_connectStatMng").PerformClick(),
+                    (dialog, text) => Helpers.Press(dialog, "OK"));
+                Assert.AreEqual(new[] { "Port : COM1" }, messages);
+
+                pty.Write(0xFF, 1, 2, 3, 4, 5, 6, 7);
+                Assert.IsTrue(Helpers.Pump(() => pty.Received.Length == 20 && picture.Image != null && time.Text != "label1", 3000));
+
+                messages = Helpers.WithDialogs(() =>
+                {
+                    pty.Write(1, 2, 3, 4, 5, 6, 7, 8);
+                    Helpers.Pump(1500);
+                }, (dialog, text) => Helpers.Press(dialog, "OK"));
+                Assert.AreEqual(new[] { "Fall" }, messages);
+                form.Close();
+            }
+        }
+    }
+}
