@@ -310,7 +310,9 @@ namespace Briberen
 			// Fix and Delete set bbb before they move CurrentCell, so the SelectionChanged that
 			// move raises does not overwrite the CurrPoint they have just set.
 			if (bbb) { bbb = false; return; }
-			CurrPoint = dvgPoints.CurrentCell.RowIndex;
+			// Mono's grid also raises SelectionChanged while it clears its current cell on showing.
+			if (dvgPoints.CurrentCell != null)
+				CurrPoint = dvgPoints.CurrentCell.RowIndex;
 		}
 
 		private void btnCellSetCurrent_Click(object sender, EventArgs e)
