@@ -8,21 +8,8 @@ namespace Briberen.Tests
     /// ASTMDyna and ControlPanel against the stand-in device (J2-J5).
     /// </summary>
     [TestFixture]
-    public class DeviceTests
+    public class DeviceTests : ConnectedTests
     {
-        Connected c;
-
-        [SetUp]
-        public void Start()
-        {
-            c = new Connected();
-        }
-
-        [TearDown]
-        public void Stop()
-        {
-            c.Dispose();
-        }
 
         static string CellInfo(ControlPanel panel)
         {

@@ -10,21 +10,8 @@ namespace Briberen.Tests
     /// The settings editors, opened from the panel's keys, against the stand-in device (J8-J11).
     /// </summary>
     [TestFixture]
-    public class EditorTests
+    public class EditorTests : ConnectedTests
     {
-        Connected c;
-
-        [SetUp]
-        public void Start()
-        {
-            c = new Connected();
-        }
-
-        [TearDown]
-        public void Stop()
-        {
-            c.Dispose();
-        }
 
         T Editor<T>(string field) where T : Form
         {

@@ -161,6 +161,26 @@ namespace Briberen.Tests
     }
 
     /// <summary>
+    /// Each test starts with a new stand-in device and ASTMDyna connected to it.
+    /// </summary>
+    public abstract class ConnectedTests
+    {
+        internal Connected c;
+
+        [SetUp]
+        public void Start()
+        {
+            c = new Connected();
+        }
+
+        [TearDown]
+        public void Stop()
+        {
+            c.Dispose();
+        }
+    }
+
+    /// <summary>
     /// ASTMDyna with its ControlPanel, joined as FormMain joins them, connected to a stand-in.
     /// </summary>
     class Connected : IDisposable
