@@ -6,7 +6,7 @@ XVFB = xvfb-run -a -s "-screen 0 1280x1024x24"
 build:
 	xbuild /nologo /verbosity:quiet Briberen.sln
 	gcc -shared -fPIC -Wall -O2 -o src/bin/libkernel32.so stubs/kernel32/kernel32.c -lpthread
-	cp src/bin/libkernel32.so src/bin/Briberen.exe.config tests/bin/
+	cp --remove-destination src/bin/libkernel32.so src/bin/Briberen.exe.config tests/bin/
 	gcc -Wall -O2 -o stubs/dyna/dyna stubs/dyna/dyna.c
 
 test: build
