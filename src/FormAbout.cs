@@ -1,4 +1,5 @@
 using System;
+using System.Reflection;
 using System.Windows.Forms;
 
 namespace Briberen
@@ -14,8 +15,8 @@ namespace Briberen
         public FormAbout()
         {
             InitializeComponent();
-            lblName.Text = Application.ProductName + Environment.NewLine +
-                "Версия " + Application.ProductVersion;
+            AssemblyName program = typeof(FormAbout).Assembly.GetName();
+            lblName.Text = program.Name + Environment.NewLine + "Версия " + program.Version;
         }
 
         private void InitializeComponent()
