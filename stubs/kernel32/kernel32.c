@@ -15,6 +15,7 @@
 #include <stdio.h>
 #include <stdlib.h>
 #include <string.h>
+#include <sys/eventfd.h>
 #include <sys/file.h>
 #include <sys/ioctl.h>
 #include <termios.h>
@@ -55,6 +56,8 @@ typedef struct {
     int watch;              /* event: port handle whose input signals it, or 0 */
     pthread_t thread;       /* thread */
     volatile int terminate; /* thread */
+    int wake;               /* thread: signalled by TerminateThread to end a wait at once */
+    int joined;             /* thread */
     void (*start)(void);    /* thread */
 } handle;
 
@@ -63,7 +66,10 @@ static pthread_mutex_t lock = PTHREAD_MUTEX_INITIALIZER;
 static __thread int last_error;
 static __thread handle *self;
 
-/* A thread that TerminateThread marked ends on its next call into this library. */
+/*
+ * A thread that TerminateThread marked ends on its next call into this library, or at once when
+ * it is waiting in WaitForSingleObject.
+ */
 static void check_terminated(void)
 {
     if (self && self->terminate)
@@ -324,17 +330,19 @@ int32_t WaitForSingleObject(int32_t h, int32_t ms)
     if (e->signalled)
         return WAIT_OBJECT_0;
     handle *p = e->watch > 0 && e->watch < MAX_HANDLES ? table[e->watch] : NULL;
-    struct pollfd pfd = { p && p->kind == K_PORT ? p->fd : -1, POLLIN, 0 };
-    int r = pfd.fd >= 0 ? poll(&pfd, 1, ms) : 0;
-    if (r > 0 && (pfd.revents & POLLIN)) {
+    struct pollfd pfd[2] = { { p && p->kind == K_PORT ? p->fd : -1, POLLIN, 0 },
+                             { self ? self->wake : -1, POLLIN, 0 } };
+    int r = poll(pfd, 2, ms);
+    check_terminated();
+    if (r > 0 && (pfd[0].revents & POLLIN)) {
         e->signalled = 1;
-        check_terminated();
         return WAIT_OBJECT_0;
     }
     /* No port, or a line whose other end hung up: silence for the whole timeout, no spinning. */
-    if (r != 0 || pfd.fd < 0)
-        sleep_ms(ms);
-    check_terminated();
+    if (r != 0 || pfd[0].fd < 0) {
+        poll(&pfd[1], 1, ms);
+        check_terminated();
+    }
     return WAIT_TIMEOUT;
 }
 
@@ -405,11 +413,12 @@ int32_t CreateThread(int32_t sa, int32_t stack, void (*start)(void), int32_t par
     if (h == INVALID_HANDLE_VALUE)
         return 0;
     table[h]->start = start;
+    table[h]->wake = eventfd(0, EFD_NONBLOCK | EFD_CLOEXEC);
     if (pthread_create(&table[h]->thread, NULL, thread_main, table[h]) != 0) {
+        close(table[h]->wake);
         table[h]->kind = K_FREE;
         return 0;
     }
-    pthread_detach(table[h]->thread);
     return h;
 }
 
@@ -425,6 +434,16 @@ int32_t TerminateThread(int32_t h, int32_t code)
         return FALSE;
     t->terminate = 1;
     check_terminated();
+    /* As on Windows the thread is gone when this returns: a wait is ended at once, other code
+       ends at its next call. A thread that never calls in again is left after 2 s. */
+    uint64_t one = 1;
+    if (write(t->wake, &one, sizeof one) < 0)
+        return FALSE;
+    struct timespec deadline;
+    clock_gettime(CLOCK_REALTIME, &deadline);
+    deadline.tv_sec += 2;
+    if (!t->joined && pthread_timedjoin_np(t->thread, NULL, &deadline) == 0)
+        t->joined = 1;
     return TRUE;
 }
 
