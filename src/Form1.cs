@@ -44,10 +44,6 @@ namespace Briberen
             // Connect returns 1 once a COM port handle opens and the reading thread starts, and 0
             // when none of COM1 to COM4 opens.
             int b = rs232.Connect();
-            if (b > 0)
-            {
-                MessageBox.Show("Port : " + rs232.Port);
-            }
 
 
              // Five values of four bytes each give a 20-byte reply. With all values zero, the
@@ -65,6 +61,10 @@ namespace Briberen
 
              // The reading thread writes Answer back to the device after every complete packet.
              rs232.Answer = data;
+            if (b > 0)
+            {
+                MessageBox.Show("Port : " + rs232.Port);
+            }
         }
 
         void StatMng_EConnect(RS232 sender, string Port, bool State)   ///kết nối

@@ -197,13 +197,21 @@ namespace Briberen.Tests
                 form.Show();
                 Label time = Helpers.Field<Label>(form, "label1");
                 PictureBox picture = Helpers.Field<PictureBox>(form, "pictureBox1");
+                // The first packet comes while the "Port" message is still open.
                 List<string> messages = Helpers.WithDialogs(
                     () => Helpers.Field<Button>(form, "btn_connectStatMng").PerformClick(),
-                    (dialog, text) => Helpers.Press(dialog, "OK"));
+                    (dialog, text) =>
+                    {
+                        pty.Write(0xFF, 1, 2, 3, 4, 5, 6, 7);
+                        Helpers.Pump(() => pty.Received.Length == 20, 3000);
+                        Helpers.Press(dialog, "OK");
+                    });
                 Assert.AreEqual(new[] { "Port : COM1" }, messages);
+                Assert.IsTrue(Helpers.Pump(() => pty.Received.Length == 20 && picture.Image != null && time.Text != "label1", 3000));
 
                 pty.Write(0xFF, 1, 2, 3, 4, 5, 6, 7);
-                Assert.IsTrue(Helpers.Pump(() => pty.Received.Length == 20 && picture.Image != null && time.Text != "label1", 3000));
+                Assert.IsTrue(Helpers.Pump(() => pty.Received.Length == 40, 3000));
+                Assert.IsTrue(form.Visible);
 
                 messages = Helpers.WithDialogs(() =>
                 {
