@@ -250,6 +250,7 @@ namespace Briberen
             HideForm(formMenu);
             HideForm(formTest);
 
+            if (formRelay != null) formRelay.Dispose();
             formRelay = new FormRelay();
             formRelay.Owner = Owner;
             formRelay.Source = this;
@@ -295,6 +296,7 @@ namespace Briberen
             HideForm(formRelay);
             HideForm(formTest);
 
+            if (formMenu != null) formMenu.Dispose();
             formMenu = new FormMenu();
             formMenu.Owner = Owner;
             formMenu.Source = this;
@@ -348,6 +350,7 @@ namespace Briberen
             else if (deviceState.LinState == 1)
                 m_panel_EBtnLinDnClick(null, new EventArgs());
 
+            if (formCells != null) formCells.Dispose();
             formCells = new FormCells();
             formCells.Owner = Owner;
             formCells.Source = this;
@@ -374,6 +377,7 @@ namespace Briberen
             HideForm(formRelay);
             HideForm(formCells);
 
+            if (formTest != null) formTest.Dispose();
             formTest = new FormTest();
             formTest.Owner = Owner;
             formTest.Source = this;
@@ -465,39 +469,39 @@ namespace Briberen
 
         void m_panel_EBtnUnitsClick(object sender, EventArgs e)
         {
-            deviceState.NeedKey = true;
             deviceState.KeyCode = Protocol.KEY_UNITS;
+            deviceState.NeedKey = true;
             deviceState.IsMax = false;
             ShowCellsSettings();
         }
 
         void m_panel_EBtnRelayClick(object sender, EventArgs e)
         {
-            deviceState.NeedKey = true;
             deviceState.KeyCode = Protocol.KEY_RELAY;
+            deviceState.NeedKey = true;
             deviceState.IsMax = false;
             ShowRelaySettings();
         }
 
         void m_panel_EBtnModeClick(object sender, EventArgs e)
         {
-            deviceState.NeedKey = true;
             deviceState.KeyCode = Protocol.KEY_MODE;
+            deviceState.NeedKey = true;
             deviceState.IsMax = false;
         }
 
         void m_panel_EBtnMenuClick(object sender, EventArgs e)
         {
-            deviceState.NeedKey = true;
             deviceState.KeyCode = Protocol.KEY_MENU;
+            deviceState.NeedKey = true;
             deviceState.IsMax = false;
             ShowMenuSettings();
         }
 
         void m_panel_EBtnMaxClick(object sender, EventArgs e)
         {
-            deviceState.NeedKey = true;
             deviceState.KeyCode = Protocol.KEY_MAX;
+            deviceState.NeedKey = true;
         }
 
         /// <summary>
@@ -506,8 +510,8 @@ namespace Briberen
         /// </summary>
         void m_panel_EBtnLinUpClick(object sender, EventArgs e)
         {
-            deviceState.NeedKey = true;
             deviceState.KeyCode = Protocol.KEY_LINUP;
+            deviceState.NeedKey = true;
             deviceState.GetLinState = false;
             isReadyMain = false;
             deviceState.IsMax = false;
@@ -515,8 +519,8 @@ namespace Briberen
 
         void m_panel_EBtnLinDnClick(object sender, EventArgs e)
         {
-            deviceState.NeedKey = true;
             deviceState.KeyCode = Protocol.KEY_LINDN;
+            deviceState.NeedKey = true;
             deviceState.GetLinState = false;
             isReadyMain = false;
             deviceState.IsMax = false;
@@ -524,8 +528,8 @@ namespace Briberen
 
         void m_panel_EBtnEscClick(object sender, EventArgs e)
         {
-            deviceState.NeedKey = true;
             deviceState.KeyCode = Protocol.KEY_ESC;
+            deviceState.NeedKey = true;
             deviceState.IsMax = false;
         }
 
@@ -535,8 +539,8 @@ namespace Briberen
         /// </summary>
         void m_panel_EBtn0Click(object sender, EventArgs e)
         {
-            deviceState.NeedKey = true;
             deviceState.KeyCode = Protocol.KEY_NULL;
+            deviceState.NeedKey = true;
             deviceState.GetZeroState = false;
             isReadyMain = false;
             deviceState.IsMax = false;
@@ -583,11 +587,12 @@ namespace Briberen
                         {
                             if (deviceState.CellScales[deviceState.CellNum] > 0)
                             {
-                                // Raw counts are converted with 419430 counts equal to the full
-                                // current scale. With scale 500, Param4 = 209715 gives 250.0. The
-                                // value is then rounded half-up to GetPrec digits by scaling by
-                                // 10^prec, adding 0.5, flooring and scaling back.
-                                deviceState.Value = RxPkg.Param4 * deviceState.CurrScale / 419430.0f;
+                                // Raw counts are converted by AdcToReal, with the device's Base
+                                // (419430 by default) equal to the full current scale. With scale
+                                // 500, Param4 = 209715 gives 250.0. The value is then rounded
+                                // half-up to GetPrec digits by scaling by 10^prec, adding 0.5,
+                                // flooring and scaling back.
+                                deviceState.Value = deviceState.AdcToReal(RxPkg.Param4);
                                 prec = GetPrec(deviceState.CurrScale);
                                 for (ci = 0; ci < prec; ci++ ) deviceState.Value = deviceState.Value * 10.0f;
                                 deviceState.Value = deviceState.Value + 0.5f;
@@ -607,7 +612,7 @@ namespace Briberen
                         // ckGetCell and ckSetCell handlers keep them so.
                         if (deviceState.CellScales[deviceState.CellNum] != 0)
                         {
-                            deviceState.Max = RxPkg.Param4 * deviceState.CurrScale / 419430.0f;
+                            deviceState.Max = deviceState.AdcToReal(RxPkg.Param4);
                             prec = GetPrec(deviceState.CurrScale);
                             for (ci = 0; ci < prec; ci++) deviceState.Max = deviceState.Max * 10.0f;
                             deviceState.Max = deviceState.Max + 0.5f;
@@ -1168,13 +1173,15 @@ namespace Briberen
                 }
                 formRelay.Enabled = false;
                 DeviceState bkp = deviceState.Clone();
-                isReadySetRele = false;
-                deviceState.SetRele1 = false;
                 // The entered threshold in display units is converted back to raw counts using the
-                // same 419430 full-scale factor. For example, 250 on a 500 scale gives 209715.
-                value = 419430.0 * value / deviceState.CurrScale;
+                // same Base full-scale factor. For example, 250 on a 500 scale gives 209715.
+                value = deviceState.Base * value / deviceState.CurrScale;
                 deviceState.Rele1 = (int)value;
                 deviceState.Rele1En = formRelay.chbActivity.Checked;
+                // The new threshold is in place before the flags are cleared, so the serial
+                // thread never writes the old one.
+                deviceState.SetRele1 = false;
+                isReadySetRele = false;
                 int StartTick = Environment.TickCount;
                 // This busy-waits on the UI thread while the serial receive callback fills in the
                 // flags, so RxComplete must be raised on another thread. After SaveTimeout ms, the
@@ -1266,11 +1273,11 @@ namespace Briberen
             formMenu.Enabled = false;
             
             DeviceState bkp = deviceState.Clone();
-            isReadyMain = false;
-            deviceState.SetFilterState = false;
-            deviceState.SetLightState = false;
             deviceState.FilterState = (formMenu.cbFilter.SelectedIndex > 0);
             deviceState.LightState = formMenu.cbLight.SelectedIndex;
+            deviceState.SetFilterState = false;
+            deviceState.SetLightState = false;
+            isReadyMain = false;
             int StartTick = Environment.TickCount;
 
 

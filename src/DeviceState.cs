@@ -181,12 +181,12 @@ public class DeviceState
     }
     
     /// <summary>
-    /// Counts scale linearly: e.g. with CurrScale 1000, ADC 209715 gives 209715 * 1000 / 419430 =
-    /// 500.
+    /// Counts scale linearly against Base: e.g. with CurrScale 1000 and Base 419430, ADC 209715
+    /// gives 209715 * 1000 / 419430 = 500.
     /// </summary>
     public float AdcToReal(int ADC)
     {
-        return ((float)ADC * (float)CurrScale / Protocol.BASE);
+        return ((float)ADC * (float)CurrScale / Base);
     }
 
     /// <summary>
@@ -194,7 +194,7 @@ public class DeviceState
     /// </summary>
     public int RealToAdc(float Real)
     {
-        return (int)Math.Round(Real * Protocol.BASE / CurrScale);
+        return (int)Math.Round(Real * Base / CurrScale);
     }
 }
 #endregion

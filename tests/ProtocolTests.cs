@@ -55,6 +55,12 @@ namespace Briberen.Tests
             Assert.AreEqual(209715, ds.RealToAdc(500f));
             ds.CurrScale = 500;
             Assert.AreEqual(167772, ds.RealToAdc(200f));
+
+            // A device that reports a base of its own converts against it.
+            ds.Base = 838860;
+            ds.CurrScale = 1000;
+            Assert.AreEqual(500f, ds.AdcToReal(419430), 0.001f);
+            Assert.AreEqual(419430, ds.RealToAdc(500f));
         }
     }
 }
