@@ -9,6 +9,7 @@ namespace Briberen
     public partial class Form1 : Form
     {
         Thread td2;
+        RS232 rs232;
 
         public Form1()
         {
@@ -21,6 +22,7 @@ namespace Briberen
 
         private void Form1_FormClosed(object sender, FormClosedEventArgs e)
         {
+            if (rs232 != null) rs232.Disconnect();
         }
 
         private void btn_connectStatMng_Click(object sender, EventArgs e)
@@ -30,12 +32,13 @@ namespace Briberen
 
         /// <summary>
         /// The handlers are attached before Connect because Open raises EConnect and EOpenPort
-        /// while it scans the ports.
+        /// while it scans the ports. A port opened by an earlier click is closed first.
         /// </summary>
         private void InitStatMng()
         {
             //******** OPEN COM AND ADD EVENT ******//
-            RS232 rs232 = new RS232();
+            if (rs232 != null) rs232.Disconnect();
+            rs232 = new RS232();
             rs232.ERxComplete += new RS232.RxCompleteDelegate(StatMng_ERxComplete);
             rs232.ETimeout += new RS232.TimeoutDelegate(StatMng_ETimeout);
             rs232.EBadFormat += new RS232.BadFormatDelegate(StatMng_EBadFormat);
@@ -90,6 +93,7 @@ namespace Briberen
             RS232 rs232 = obj as RS232;
             Bitmap b = new Bitmap(pictureBox1.Width, pictureBox1.Height);
             Graphics g = Graphics.FromImage(b);
+            Image old = pictureBox1.Image;
             pictureBox1.Image = b;
 
             string str = "";
@@ -98,13 +102,14 @@ namespace Briberen
                 str += (rs232.Answer[i]).ToString("E6") + "\r\n";
 
             // Invoke blocks until the UI thread has run this block, so g is disposed only after
-            // drawing.
+            // drawing, and the previous picture once the UI thread no longer paints it.
             Invoke(new MethodInvoker(() =>
             {
                 g.DrawString(str, label1.Font, Brushes.White, 0.0f, 0.0f);
-                label1.Text = DateTime.Now.ToString("#,#.##");
+                label1.Text = DateTime.Now.ToString("HH:mm:ss.ff");
 
                 g.Dispose();
+                if (old != null) old.Dispose();
                 pictureBox1.Refresh();
 
                 // Answer is reversed in place, so each reply goes out in the opposite byte order

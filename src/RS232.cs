@@ -378,12 +378,14 @@ namespace Briberen
         private bool m_byone = true;
         private Protocol m_topp;
         private PortConfig m_bottomp;
-        private OVERLAPPED ovr;
+        private OVERLAPPED[] ovr = new OVERLAPPED[1];
         /// <summary>
         /// ovr2 is used only by SendPackage. ovr is shared by WaitCommEvent, ReadFile and WriteFile
-        /// on the reading thread.
+        /// on the reading thread. Both stay pinned from Connect to Disconnect, since the driver
+        /// writes to them after a pending call has returned.
         /// </summary>
-        private OVERLAPPED ovr2;            // secondary thread
+        private OVERLAPPED[] ovr2 = new OVERLAPPED[1];            // secondary thread
+        private GCHandle ovrPin, ovr2Pin;
         private COMSTAT CommStat;
         private byte[] m_answer;
         private byte[] TxBuf;
@@ -459,8 +461,8 @@ namespace Briberen
         /// <param name="p">Port index, start from 0</param>
         private int Open(int p)
         {
-            // Each setup step runs only if the previous one succeeded. The return value is 0 on
-            // every path, so callers test Opened instead.
+            // Each setup step runs only if the previous one succeeded, and a port whose setup failed
+            // is closed again. The return value is 0 on every path, so callers test Opened instead.
             int errorflag = 0;
             if (p >= 0 && p < TotalPorts)
             {
@@ -508,11 +510,12 @@ namespace Briberen
                                 // Only received characters and line errors complete WaitCommEvent.
                                 SetCommMask(hCom, EV_ERR | EV_RXCHAR);      // Gửi mặt nạ sự kiện đến driver
 
-                                ovr = new OVERLAPPED();
-                                ovr2 = new OVERLAPPED();
+                                CloseHandle(ovr[0].hEvent);
+                                ovr[0] = new OVERLAPPED();
+                                ovr2[0] = new OVERLAPPED();
                                 // This is a manual-reset event, created non-signalled. The reading
                                 // thread resets it after each completed operation.
-                                ovr.hEvent = CreateEvent(0, 1, 0, "");     // Tạo đối tượng sự kiện (đối với OVERLAPPED)
+                                ovr[0].hEvent = CreateEvent(0, 1, 0, "");     // Tạo đối tượng sự kiện (đối với OVERLAPPED)
 
                                 // With Freq 10 each wait lasts 100 ms, and 2 × 100 = 200 is raised
                                 // to the 1000 ms floor. So 10 silent waits in a row move the link
@@ -542,7 +545,11 @@ namespace Briberen
                             }
                         }
                     if (errorflag != 0)
+                    {
+                        CloseHandle(hCom);
+                        hCom = -1;
                         return 0;
+                    }
                 }
                 catch (Exception)
                 {
@@ -562,6 +569,11 @@ namespace Briberen
         /// </summary>
         public int Connect()
         {
+            if (!ovrPin.IsAllocated)
+            {
+                ovrPin = GCHandle.Alloc(ovr, GCHandleType.Pinned);
+                ovr2Pin = GCHandle.Alloc(ovr2, GCHandleType.Pinned);
+            }
             for (int i = 0; i < this.TotalPorts; i++)
             {
                 Open(i);
@@ -603,15 +615,24 @@ namespace Briberen
             // The native reading thread is stopped first so it is not using hCom or ovr while they
             // are closed.
             if (hThread != 0)
+            {
                 TerminateThread(hThread, 0);
+                CloseHandle(hThread);
+                hThread = 0;
+            }
             if (hCom != -1)
             {
                 CloseHandle(hCom);
                 hCom = -1;
             }
 
-            CloseHandle(ovr.hEvent);
-            ovr.hEvent = -1;
+            CloseHandle(ovr[0].hEvent);
+            ovr[0].hEvent = -1;
+            if (ovrPin.IsAllocated)
+            {
+                ovrPin.Free();
+                ovr2Pin.Free();
+            }
             Connected = false;
 
             if (EConnect != null)
@@ -652,8 +673,8 @@ namespace Briberen
             // An empty buffer sends nothing and returns 0.
             if (buffer.Length > 0)
             {
-                bool b = (WriteFile(hCom, buffer, buffer.Length, ref NumBytesWritten, ref ovr2) != 0);
-                if (b == true && GetLastError() == ERROR_IO_PENDING)
+                bool b = (WriteFile(hCom, buffer, buffer.Length, ref NumBytesWritten, ref ovr2[0]) != 0);
+                if (b == true || GetLastError() == ERROR_IO_PENDING)
                 {
                     return 1;
                 }
@@ -690,7 +711,7 @@ namespace Briberen
             tmp = new byte[1];
 
             // Clears any earlier signal so the first wait does not complete on a stale event.
-            ResetEvent(ovr.hEvent);
+            ResetEvent(ovr[0].hEvent);
 
             while (this.ResumeReading)
             {
@@ -698,18 +719,18 @@ namespace Briberen
                 {
                     // If WaitCommEvent completes at once, flag is already true and the mask is
                     // handled below without waiting.
-                    flag = (WaitCommEvent(hCom, ref Byte, ref ovr) != 0);
-                    if (flag == false && GetLastError() == ERROR_IO_PENDING)
+                    flag = (WaitCommEvent(hCom, ref Byte, ref ovr[0]) != 0);
+                    if (flag == false && (GetLastError() == ERROR_IO_PENDING || !Opened))
                         start = true;
                 }
 
                 if (start == true)
                 {
-                    result = WaitForSingleObject(ovr.hEvent, MaxByteTimeout);
+                    result = WaitForSingleObject(ovr[0].hEvent, MaxByteTimeout);
                     if (result == WAIT_OBJECT_0)
                     {
                         TotalTimeout = 0;
-                        ResetEvent(ovr.hEvent);
+                        ResetEvent(ovr[0].hEvent);
                         flag = true;
                     }
                     else
@@ -747,14 +768,14 @@ namespace Briberen
                                 {
                                     // One byte per call. The loop repeats while a byte was read,
                                     // which drains the queue.
-                                    flag = !(ReadFile(hCom, tmp, 1, ref NumBytesRead, ref ovr) == 0);
+                                    flag = !(ReadFile(hCom, tmp, 1, ref NumBytesRead, ref ovr[0]) == 0);
                                     if (flag == false)
                                         if (GetLastError() == ERROR_IO_PENDING)
-                                            flag = !(GetOverlappedResult(hCom, ref ovr, ref NumBytesRead, 1) == 0);
+                                            flag = !(GetOverlappedResult(hCom, ref ovr[0], ref NumBytesRead, 1) == 0);
 
                                     if (flag == true)
                                     {
-                                        ResetEvent(ovr.hEvent);
+                                        ResetEvent(ovr[0].hEvent);
                                         if (NumBytesRead > 0)
                                         {
                                             result = CheckByte(tmp[0]);
@@ -770,19 +791,20 @@ namespace Briberen
                                                 {
                                                     // The reply reuses ovr and waits for completion
                                                     // before any more bytes are read.
-                                                    flag = !(WriteFile(hCom, Answer, Answer.Length, ref NumBytesWrited, ref ovr) == 0);
+                                                    flag = !(WriteFile(hCom, Answer, Answer.Length, ref NumBytesWrited, ref ovr[0]) == 0);
                                                     if (flag == false && GetLastError() == ERROR_IO_PENDING)
                                                     {
-                                                        flag = !(GetOverlappedResult(hCom, ref ovr, ref NumBytesWrited, 1) == 0);
+                                                        flag = !(GetOverlappedResult(hCom, ref ovr[0], ref NumBytesWrited, 1) == 0);
                                                         if (flag == true)
-                                                            ResetEvent(ovr.hEvent);
+                                                            ResetEvent(ovr[0].hEvent);
                                                     }
                                                 }
                                             }
                                             else
-                                                if (result == ERR_WRONG && EBadFormat != null)
+                                                if (result == ERR_WRONG)
                                                 {
-                                                    EBadFormat(this, Port);
+                                                    if (EBadFormat != null)
+                                                        EBadFormat(this, Port);
                                                     this.ConnectNext();
                                                     start = false;
                                                 }
@@ -799,13 +821,13 @@ namespace Briberen
                             if (EventMask == 0 && CommStat.cbInQue > 0)
                             {
                                 tmp = new byte[CommStat.cbInQue];
-                                flag = !(ReadFile(hCom, tmp, CommStat.cbInQue, ref NumBytesRead, ref ovr) == 0);
+                                flag = !(ReadFile(hCom, tmp, CommStat.cbInQue, ref NumBytesRead, ref ovr[0]) == 0);
                                 if (flag == false)
                                     if (GetLastError() == ERROR_IO_PENDING)
-                                        flag = !(GetOverlappedResult(hCom, ref ovr, ref NumBytesRead, 1) == 0);
+                                        flag = !(GetOverlappedResult(hCom, ref ovr[0], ref NumBytesRead, 1) == 0);
                                 if (flag == true)
                                 {
-                                    ResetEvent(ovr.hEvent);
+                                    ResetEvent(ovr[0].hEvent);
                                     // Every byte in the chunk goes through CheckByte, including
                                     // bytes after a packet that completed partway through.
                                     for (int i = 0; i < tmp.Length; i++)
@@ -818,19 +840,20 @@ namespace Briberen
 
                                             if (Answer != null && Answer.Length != 0)
                                             {
-                                                flag = !(WriteFile(hCom, Answer, Answer.Length, ref NumBytesWrited, ref ovr) == 0);
+                                                flag = !(WriteFile(hCom, Answer, Answer.Length, ref NumBytesWrited, ref ovr[0]) == 0);
                                                 if (flag == false && GetLastError() == ERROR_IO_PENDING)
                                                 {
-                                                    flag = !(GetOverlappedResult(hCom, ref ovr, ref NumBytesWrited, 1) == 0);
+                                                    flag = !(GetOverlappedResult(hCom, ref ovr[0], ref NumBytesWrited, 1) == 0);
                                                     if (flag == true)
-                                                        ResetEvent(ovr.hEvent);
+                                                        ResetEvent(ovr[0].hEvent);
                                                 }
                                             }
                                         }
                                         else
-                                            if (result == ERR_WRONG && EBadFormat != null)
+                                            if (result == ERR_WRONG)
                                             {
-                                                EBadFormat(this, Port);
+                                                if (EBadFormat != null)
+                                                    EBadFormat(this, Port);
                                                 this.ConnectNext();
                                                 start = false;
                                             }
@@ -895,6 +918,7 @@ namespace Briberen
                     else
                     {
                         //Nhận được gói tin đúng, kết thúc đếm
+                        WrongPackageCount = 0;
                         if (Connected == false)
                         {
                             // Connected becomes true on the first good packet, so EConnect(true)
@@ -909,6 +933,7 @@ namespace Briberen
                 else
                 {
                     //Nhận được gói tin đúng, kết thúc đếm
+                    WrongPackageCount = 0;
                     if (Connected == false)
                     {
                         Connected = true;

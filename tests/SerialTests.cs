@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
+using System.Drawing;
 using System.IO;
 using System.Linq;
 using System.Threading;
@@ -124,6 +125,8 @@ namespace Briberen.Tests
             Assert.IsTrue(Helpers.Pump(() => Count == 2 && pty.Received.Length == 6, 3000));
             Assert.AreEqual(new byte[] { 0xFF, 1, 2, 3, 4, 5, 6, 7 }, packets[0]);
             Assert.AreEqual(new byte[] { 7, 8, 9, 7, 8, 9 }, pty.Received);
+            Assert.AreEqual(1, rs.SendPackage(new byte[] { 5, 6 }), "a write that went out");
+            Assert.IsTrue(Helpers.Pump(() => pty.Received.Length == 8, 3000));
         }
 
         [Test]
@@ -146,13 +149,18 @@ namespace Briberen.Tests
             Assert.AreEqual(1, rs.Connect());
             byte[] bad = Frame(100, 1);
             bad[7]++;
-            pty.Write(Frame(99, 1));
+            pty.Write(99, 1, 2);
             pty.Write(bad);
             pty.Write(Frame(100, 2));
             Assert.IsTrue(Helpers.Pump(() => Count == 1, 3000));
             Helpers.Pump(300);
             Assert.AreEqual(1, Count);
             Assert.AreEqual(Frame(100, 2), packets[0]);
+            Assert.IsTrue(rs.IsConnect);
+
+            // Eight bytes that are no header move the link on, though no one handles EBadFormat.
+            pty.Write(Frame(99, 1));
+            Assert.IsTrue(Helpers.Pump(() => !rs.IsConnect, 500), "the port opened anew, before a second of silence would");
         }
 
         [Test]
@@ -162,6 +170,28 @@ namespace Briberen.Tests
             RS232 none = new RS232();
             Assert.AreEqual(0, none.Connect());
             Assert.AreEqual("", none.Port);
+
+            // A path that opens but is no serial line: its setup fails and it is closed again.
+            Helpers.UsePorts("/dev/null");
+            RS232 notSerial = new RS232();
+            Assert.AreEqual(0, notSerial.Connect());
+            notSerial.Disconnect();
+        }
+
+        [Test]
+        public void APortThatComesBackIsOpenedAgain()
+        {
+            Listen(new RS232());
+            int opened = 0;
+            rs.EOpenPort += (s, p) => opened++;
+            Assert.AreEqual(1, rs.Connect());
+            // A second of silence closes the port, and while COM1 is gone no port opens.
+            Helpers.UsePorts("/nonexistent/com1");
+            Helpers.Pump(2500);
+            Helpers.UsePorts(pty.End);
+            Assert.IsTrue(Helpers.Pump(() => opened == 2, 4000), "opened again");
+            pty.Write(0xFF, 1, 2, 3, 4, 5, 6, 7);
+            Assert.IsTrue(Helpers.Pump(() => Count == 1, 3000));
         }
 
         [Test]
@@ -208,10 +238,13 @@ namespace Briberen.Tests
                     });
                 Assert.AreEqual(new[] { "Port : COM1" }, messages);
                 Assert.IsTrue(Helpers.Pump(() => pty.Received.Length == 20 && picture.Image != null && time.Text != "label1", 3000));
+                Image first = picture.Image;
 
                 pty.Write(0xFF, 1, 2, 3, 4, 5, 6, 7);
                 Assert.IsTrue(Helpers.Pump(() => pty.Received.Length == 40, 3000));
                 Assert.IsTrue(form.Visible);
+                Assert.IsTrue(Helpers.Pump(() => { try { return first.Width < 0; } catch (ArgumentException) { return true; } }, 3000),
+                    "the previous picture is released");
 
                 messages = Helpers.WithDialogs(() =>
                 {
@@ -219,7 +252,15 @@ namespace Briberen.Tests
                     Helpers.Pump(1500);
                 }, (dialog, text) => Helpers.Press(dialog, "OK"));
                 Assert.AreEqual(new[] { "Fall" }, messages);
+
+                // A second press opens the first free port again, and closing the window frees it.
+                messages = Helpers.WithDialogs(() => Helpers.Field<Button>(form, "btn_connectStatMng").PerformClick(),
+                    (dialog, text) => Helpers.Press(dialog, "OK"));
+                Assert.AreEqual(new[] { "Port : COM1" }, messages);
                 form.Close();
+                RS232 next = new RS232();
+                Assert.AreEqual(1, next.Connect());
+                next.Disconnect();
             }
         }
     }
