@@ -48,6 +48,35 @@ namespace Briberen.Tests
                         if (b.GetPixel(x, y).ToArgb() != Color.White.ToArgb()) drawn++;
                 Assert.Greater(drawn, 500);
             }
+
+            // On a page at 100,100 of 400 x 200 the plot's frame is the page's middle 80 %: its
+            // right edge stands at 460, from 120 to 280.
+            using (Bitmap b = new Bitmap(600, 400))
+            {
+                using (Graphics g = Graphics.FromImage(b))
+                {
+                    g.Clear(Color.White);
+                    d.Print(g, 100, 100, 400, 200);
+                }
+                int edge = 0;
+                for (int y = 125; y < 275; y++)
+                    if (b.GetPixel(460, y).ToArgb() != Color.White.ToArgb()) edge++;
+                Assert.AreEqual(150, edge);
+            }
+        }
+
+        [Test]
+        public void AChartMadeInCodePaintsWithoutColoursSet()
+        {
+            DiagramGDI.DiagramGDI d = new DiagramGDI.DiagramGDI();
+            d.Size = new Size(300, 200);
+            d.AddPoint(10, 50);
+            d.AddPoint(20, 80);
+            using (Bitmap b = new Bitmap(300, 200))
+            {
+                d.DrawToBitmap(b, new Rectangle(0, 0, 300, 200));
+                Assert.AreNotEqual(b.GetPixel(5, 5).ToArgb(), b.GetPixel(30, 100).ToArgb(), "the frame on the background");
+            }
         }
     }
 }

@@ -55,13 +55,13 @@ namespace DiagramGDI {
         public int Scale { get { return m_scale; } set { if (value == 0) { m_scale = 100; } else { m_scale = value; } worldRect = new RectangleF(0, 0, 100, Scale); } }
 
         [CategoryAttribute("Colors")]
-        public Color BackGround { get { return m_background; } set { m_background = value; backgroundBrush = new SolidBrush(m_background); } }
+        public Color BackGround { get { return m_background; } set { m_background = value; if (backgroundBrush != null) backgroundBrush.Dispose(); backgroundBrush = new SolidBrush(m_background); } }
         [CategoryAttribute("Colors")]
-        public Color AxesColor { get { return m_axescolor; } set { m_axescolor = value; axesBrush = new SolidBrush(m_axescolor); } }
+        public Color AxesColor { get { return m_axescolor; } set { m_axescolor = value; if (axesBrush != null) axesBrush.Dispose(); axesBrush = new SolidBrush(m_axescolor); } }
         [CategoryAttribute("Colors")]
-        public Color GridColor { get { return m_gridcolor; } set { m_gridcolor = value; gridBrush = new SolidBrush(m_gridcolor); } }
+        public Color GridColor { get { return m_gridcolor; } set { m_gridcolor = value; if (gridBrush != null) gridBrush.Dispose(); gridBrush = new SolidBrush(m_gridcolor); } }
         [CategoryAttribute("Colors")]
-        public Color DiagramColor { get { return m_diagramcolor; } set { m_diagramcolor = value; diagramBrush = new SolidBrush(m_diagramcolor); } }
+        public Color DiagramColor { get { return m_diagramcolor; } set { m_diagramcolor = value; if (diagramBrush != null) diagramBrush.Dispose(); diagramBrush = new SolidBrush(m_diagramcolor); } }
 
         [CategoryAttribute("Captions")]
         public string XText { get { return m_xtext; } set { m_xtext = value; } }
@@ -190,10 +190,8 @@ namespace DiagramGDI {
                 worldRect.Y = yb - a;
                 worldRect.Height = yt - worldRect.Y + a;
             }
-            // This multiplies the whole top edge by 0.95 instead of offsetting it by 5% of the
-            // height, so the trigger depends on where the range sits. When the top is negative,
-            // the threshold lies above the edge.
-            if (p.Y > (worldRect.Y + worldRect.Height) * 0.95) {
+            // Mirrors the check above: a point in the top 5% of the height raises the top edge.
+            if (p.Y > worldRect.Y + (worldRect.Height * 0.95)) {
 
                 float yb = (float)(worldRect.Y + (worldRect.Height * 0.05));
                 float yt = p.Y;
@@ -310,6 +308,13 @@ namespace DiagramGDI {
             printGridBrush = new SolidBrush(Color.FromArgb(0, 0, 0));
             printDiagramBrush = new SolidBrush(Color.FromArgb(68, 68, 68));
 
+            // The screen colours start as the print ones, so a chart made in code paints before
+            // any colour is set.
+            BackGround = Color.White;
+            AxesColor = Color.Black;
+            GridColor = Color.Black;
+            DiagramColor = Color.FromArgb(68, 68, 68);
+
             Scale = 100;
         }
 
@@ -387,6 +392,7 @@ namespace DiagramGDI {
 
             Pen PenAxes = new Pen(gridBrush);
             G.DrawRectangle(PenAxes, localRect);
+            PenAxes.Dispose();
 
             string tts, ttt;
 
@@ -477,6 +483,7 @@ namespace DiagramGDI {
                 p2.Y = localRect.Bottom;
 
                 G.DrawLine(pn, p1, p2);
+                pn.Dispose();
             }
 
 
@@ -501,6 +508,7 @@ namespace DiagramGDI {
                 p2.X = localRect.Right;
 
                 G.DrawLine(pn, p1, p2);
+                pn.Dispose();
             }
 
 
@@ -572,6 +580,7 @@ namespace DiagramGDI {
             //Рисуем подписи к координатным осям
 
             //Подпись сверху
+            f.Dispose();
             f = new Font("Courier", (float)(int)Math.Ceiling(localScale * 24), FontStyle.Bold);
             s = G.MeasureString(XText, f);
             G.DrawString(XText, f, gridBrush, (float)(localRect.Right - ((int)s.Width / 2)), (float)(localRect.Bottom + s.Height * 1.3));
@@ -579,7 +588,7 @@ namespace DiagramGDI {
             //Подпись слева
             s = G.MeasureString(YText, f);
             G.DrawString(YText, f, gridBrush, (float)(localRect.Left - ((int)s.Width / 2)), (float)localRect.Top - (s.Height * 2));
-
+            f.Dispose();
         }
 
         private void DrawDiagram(Graphics G) {
@@ -813,7 +822,7 @@ namespace DiagramGDI {
         public void Print(Graphics G, int x, int y, int w, int h) {
 
             //Области отображения частей деаграммы
-            printLocalRect = new Rectangle((int)(x + w * 0.1), (int)(y + h * 0.1), (int)(w * 0.9) - x, (int)(h * 0.9) - y);
+            printLocalRect = new Rectangle((int)(x + w * 0.1), (int)(y + h * 0.1), (int)(w * 0.8), (int)(h * 0.8));
 
             //Коэффициент изменения масштаба задан фиксированным!
             printScale = h / 1000f;
