@@ -250,7 +250,8 @@ namespace Briberen
             // never index buttonImages.
             currentButton = idxNone;
 
-            // A single Graphics from CreateGraphics is kept for the life of the control. Button
+            // A single Graphics from CreateGraphics is kept for the life of the control and
+            // released with it. Button
             // states are painted straight onto the surface and are not repeated in OnPaint, so any
             // repaint of the background erases a highlight until the mouse moves to another
             // button.
@@ -338,7 +339,13 @@ namespace Briberen
         {
             // Buttons are found by the colour of the mask bitmap under the cursor, not by
             // rectangles. Redraw happens only when the index changes, so the old button returns to
-            // Normal before the new one takes Up.
+            // Normal before the new one takes Up. A drag that leaves the panel while it holds the
+            // mouse is off every button.
+            if (!ClientRectangle.Contains(e.Location))
+            {
+                ControlPanel_MouseLeave(sender, e);
+                return;
+            }
             if (currentButton != Color2Index(Properties.Resources.Mask.GetPixel(e.X, e.Y)))
             {
                 if (currentButton != idxNone)
@@ -561,11 +568,11 @@ namespace Briberen
                 case WM_NCHITTEST:
                     {
                         IntPtr vp = m.LParam;
-                        // LParam carries screen coordinates packed as low word X and high word Y.
-                        // The low word is masked but not sign-extended, so a negative X on a
-                        // monitor left of the primary one reads as a large positive value.
-                        x = vp.ToInt32() & 0xffff;
-                        y = m.LParam.ToInt32() >> 0x10;
+                        // LParam carries screen coordinates packed as low word X and high word Y,
+                        // each a signed 16-bit value: a monitor left of or above the primary one
+                        // gives negative ones.
+                        x = (short)(vp.ToInt64() & 0xffff);
+                        y = (short)((m.LParam.ToInt64() >> 0x10) & 0xffff);
                         // GetPixel needs client coordinates inside the mask bitmap; the mask is
                         // assumed to be at least the size of the control, otherwise GetPixel
                         // throws for points near the edge.
@@ -666,8 +673,8 @@ namespace Briberen
 
             // Value
             float f;
-            // A new bitmap and Graphics are made every tick and the earlier ones are only
-            // replaced, never disposed.
+            // A new bitmap and Graphics are made every tick; the Graphics and the bitmap that the
+            // new one replaces are released once it is shown.
             Bitmap Num = new Bitmap(pbValue.Width, pbValue.Height);
             NumberG = Graphics.FromImage(Num);
             // In peak mode the Max value is drawn instead of Value, and the MAX picture takes the
@@ -752,8 +759,8 @@ namespace Briberen
                     xpos -= ilSigns.ImageSize.Width;
                     NumberG.DrawImage(ilSigns.Images[SGN_DOT], xpos, 0);
 
-                    // A zero integer part draws a single 0 with no minus sign, so values such as
-                    // -0.5 show without their sign.
+                    // A zero integer part draws a single 0; a negative value such as -0.5 gets its
+                    // minus sign in either case.
                     if (nv == 0)
                     {
                         xpos -= ilFigures.ImageSize.Width;
@@ -768,11 +775,11 @@ namespace Briberen
                             xpos -= ilFigures.ImageSize.Width;
                             NumberG.DrawImage(ilFigures.Images[kv], xpos, 0);
                         }
-                        if (bMinus)
-                        {
-                            xpos -= ilFigures.ImageSize.Width;
-                            NumberG.DrawImage(ilFigures.Images[FIG_MN], xpos, 0);
-                        }
+                    }
+                    if (bMinus)
+                    {
+                        xpos -= ilFigures.ImageSize.Width;
+                        NumberG.DrawImage(ilFigures.Images[FIG_MN], xpos, 0);
                     }
                 }
             }
@@ -803,8 +810,12 @@ namespace Briberen
                 }
             }
             // clear
-            NumberG.FillRectangle(new SolidBrush(backColor), 0, 0, xpos, pbValue.Height);
+            using (SolidBrush back = new SolidBrush(backColor))
+                NumberG.FillRectangle(back, 0, 0, xpos, pbValue.Height);
+            NumberG.Dispose();
+            Image old = pbValue.Image;
             pbValue.Image = Num;
+            if (old != null) old.Dispose();
 
             //Zero
             switch (ZeroState)
@@ -898,6 +909,12 @@ namespace Briberen
         /// </summary>
         protected override void Dispose(bool disposing)
         {
+            if (disposing)
+            {
+                UpdateTimer.Dispose();
+                BlinkTimer.Dispose();
+                G.Dispose();
+            }
             if (disposing && (components != null))
             {
                 components.Dispose();

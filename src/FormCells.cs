@@ -102,7 +102,7 @@ namespace Briberen
 				// A stored point of zero counts as not captured, so the value column falls back to
 				// the nominal and its deviation shows 0.00.
 				if (deviceState.LinPoints[I] != 0)
-					Nom = (float)(deviceState.LinPoints[I]) * (float)(deviceState.CurrScale) / (float)419430;
+					Nom = deviceState.AdcToReal(deviceState.LinPoints[I]);
 				else
 					Nom = (float)(deviceState.Nominals[I]) * (float)(deviceState.CurrScale) / (float)100;
 				dvgPoints.Rows[I].Cells[1].Value = Nom.ToString(Protocol.GetFormat(deviceState.CurrScale));
@@ -164,16 +164,16 @@ namespace Briberen
 			dvgPoints.Rows[Index].Cells[2].Value = Error.ToString("f2");
 		} //Изменить точку в диапазоне "Шкала" c отклонением
 		/// <summary>
-		/// True only if the first LinCount / 2 points strictly rise and the points from LinCount /
-		/// 2 onward strictly fall. Both halves share the middle index, so it must top the rise and
-		/// start the fall.
+		/// True only if the points up to index LinCount / 2 strictly rise and the points from
+		/// LinCount / 2 onward strictly fall. Both halves share the middle index, so it must top the
+		/// rise and start the fall.
 		/// </summary>
 		private bool IsCalibrate()
 		{
 			bool res = true;
 			// Zeroed points fail the strict comparison, so an uncalibrated scale returns false and
 			// skips the calibration warnings.
-			for (int I = 1; I < deviceState.LinCount / 2; I++)
+			for (int I = 1; I <= deviceState.LinCount / 2; I++)
 				if (deviceState.LinPoints[I] <= deviceState.LinPoints[I - 1]) res = false;
 			if (res)
 				for (int I = deviceState.LinCount / 2; I < deviceState.LinCount - 1; I++)
@@ -605,9 +605,9 @@ namespace Briberen
 											MessageBoxButtons.YesNo, MessageBoxIcon.Warning) == DialogResult.Yes)
 					{
 						// Mirrors the rising points into the falling half: with 10 points, index 9
-						// gets point 0 and index 5 gets point 4, so the return path repeats the
-						// forward one.
-						for (int J = 0; J < deviceState.LinCount / 2; J++) points[deviceState.LinCount - 1 - J] = points[J];
+						// gets point 0 and index 6 gets point 3, so the return path repeats the
+						// forward one; the middle point, the top of the rising run, stays.
+						for (int J = 0; J < (deviceState.LinCount - 1) / 2; J++) points[deviceState.LinCount - 1 - J] = points[J];
 						// After mirroring, the rest of the falling half is not checked again.
 						break;
 					}

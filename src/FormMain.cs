@@ -88,6 +88,7 @@ namespace Briberen
                 if (l >= 0) r.Union(new Rectangle(l, i, w - l, 1));
             }
 
+            b.Dispose();
             return r;
         }
         
@@ -301,6 +302,7 @@ namespace Briberen
         {
             FormAbout fa = new FormAbout();
             fa.ShowDialog();
+            fa.Dispose();
         }
 
         private void mnuExit_Click(object sender, EventArgs e)

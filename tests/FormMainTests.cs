@@ -38,7 +38,36 @@ namespace Briberen.Tests
             Keys.Press(panel, Keys.Relay); Keys.Press(panel, Keys.Units); Keys.Press(panel, Keys.Mode);
             Keys.Press(panel, Keys.Esc); Keys.Press(panel, Keys.Max); Keys.Press(panel, Keys.Zero);
             Keys.Press(panel, new Point(300, 250));
+            // A press dragged off the panel, which keeps the mouse meanwhile, is on no key.
+            Keys.Press(panel, new Point(-20, 300));
             Assert.AreEqual(new[] { "Menu", "LinUp", "LinDn", "Relay", "Units", "Mode", "Esc", "Max", "0" }, raised);
+        }
+
+        /// <summary>
+        /// How far the panel's value picture is cleared from the left: up to the leftmost glyph.
+        /// </summary>
+        static int ClearedWidth(ControlPanel panel, float value)
+        {
+            panel.Value = value;
+            typeof(ControlPanel).GetMethod("UpdateTimer_Tick", System.Reflection.BindingFlags.Instance |
+                System.Reflection.BindingFlags.NonPublic).Invoke(panel, new object[] { null, EventArgs.Empty });
+            Bitmap b = (Bitmap)Helpers.Field<PictureBox>(panel, "pbValue").Image;
+            Color back = b.GetPixel(0, 0);
+            int x = 0;
+            while (x < b.Width && b.GetPixel(x, 0) == back) x++;
+            return x;
+        }
+
+        [Test]
+        public void ANegativeValueIsDrawnWithItsMinusAboveAndBelowOne()
+        {
+            ControlPanel panel = new ControlPanel();
+            panel.Scale = 500;
+            Assert.Less(ClearedWidth(panel, -12.5f), ClearedWidth(panel, 12.5f), "minus before 12,50");
+            Assert.Less(ClearedWidth(panel, -0.5f), ClearedWidth(panel, 0.5f), "minus before 0,50");
+            panel.Dispose();
+            Assert.IsFalse(Helpers.Field<Timer>(panel, "UpdateTimer").Enabled, "the panel's timers stop with it");
+            Assert.IsFalse(Helpers.Field<Timer>(panel, "BlinkTimer").Enabled);
         }
 
         [Test]
