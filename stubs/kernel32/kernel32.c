@@ -334,7 +334,7 @@ int32_t WaitForSingleObject(int32_t h, int32_t ms)
                              { self ? self->wake : -1, POLLIN, 0 } };
     int r = poll(pfd, 2, ms);
     check_terminated();
-    if (r > 0 && (pfd[0].revents & POLLIN)) {
+    if (r > 0 && (pfd[0].revents & POLLIN) && !(pfd[0].revents & POLLHUP)) {
         e->signalled = 1;
         return WAIT_OBJECT_0;
     }
