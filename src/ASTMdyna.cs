@@ -10,8 +10,8 @@ namespace Briberen
         public delegate void NewPointDelegate(float Value, int Freq);
         RS232 hCom = new RS232();
         System.Windows.Forms.Timer MainTimer;
-        byte[] TxBuf = new byte[8];
-        byte[] RxBuf = new byte[8];
+        byte[] TxBuf = new byte[Protocol.TxLen];
+        byte[] RxBuf = new byte[Protocol.RxLen];
         Protocol.TFromHost TxPkg = new Protocol.TFromHost();
         Protocol.TToHost RxPkg = new Protocol.TToHost();
         DeviceState deviceState = new DeviceState();
@@ -88,7 +88,7 @@ namespace Briberen
             deviceState = new DeviceState();
             // Opens the port at 57600 baud with an 8-byte frame, matching the 8-byte TxBuf and
             // RxBuf.
-            hCom = new RS232(10, 57600, (byte)8, (byte)0, (byte)0, 8, 100, (byte)0, true, false, true);
+            hCom = new RS232(Protocol.Freq, 57600, 8, 0, 0, Protocol.RxLen, Protocol.DEV_ID, 0, true, false, true);
             hCom.ERxComplete += 
                 new RS232.RxCompleteDelegate(hCom_ERxComplete);
             hCom.Connect();
@@ -345,9 +345,9 @@ namespace Briberen
             HideForm(formTest);
             HideForm(formRelay);
             // слева или справа ноль, надо сбросить
-            if (deviceState.LinState == 2)
+            if (deviceState.LinState == Protocol.LIN_STATE_DN)
                 m_panel_EBtnLinUpClick(null, new EventArgs());
-            else if (deviceState.LinState == 1)
+            else if (deviceState.LinState == Protocol.LIN_STATE_UP)
                 m_panel_EBtnLinDnClick(null, new EventArgs());
 
             if (formCells != null) formCells.Dispose();
@@ -560,8 +560,8 @@ namespace Briberen
                 OnConnect(true);
             }
             deviceState.Connect = true;
-            Protocol.DisconnectCounter = 20;
-            OnNewPoint(deviceState.Value, 10);
+            Protocol.DisconnectCounter = Protocol.MaxForDisconnect;
+            OnNewPoint(deviceState.Value, Protocol.Freq);
             byte Cmd;
             int Param4;
             byte Param1;
@@ -609,7 +609,7 @@ namespace Briberen
                     {
                         // This checks the stored scale for the active cell, but the conversion
                         // below divides by CurrScale. These two must stay in step, and the
-                        // ckGetCell and ckSetCell handlers keep them so.
+                        // GET_CELL and SET_CELL handlers keep them so.
                         if (deviceState.CellScales[deviceState.CellNum] != 0)
                         {
                             deviceState.Max = deviceState.AdcToReal(RxPkg.Param4);
@@ -664,8 +664,8 @@ namespace Briberen
                         for (s = 0; s < deviceState.CellCount; s++)
                         {
                             deviceState.CellScales[s] = 0;
-                            deviceState.CellTypes[s] = 112;
-                            deviceState.CellUnits[s] = 1;
+                            deviceState.CellTypes[s] = Protocol.CELL_TYPE_P;
+                            deviceState.CellUnits[s] = Protocol.CELL_UNIT_KN;
                             deviceState.GetCells[s] = false;
                             deviceState.SetCells[s] = true;
                         }
@@ -739,7 +739,7 @@ namespace Briberen
                         deviceState.GetZeroState = false;
                         isReadyGetLin = false;
                         // This relies on LinPoints and GetLinPoints already being allocated with
-                        // LinCount entries by ckGetLinCount.
+                        // LinCount entries by GET_LIN_CNT.
                         for (cj = 0; cj < deviceState.LinCount; cj++)
                         {
                             deviceState.LinPoints[cj] = 0;
@@ -838,7 +838,7 @@ namespace Briberen
                     if (!formTest.IsDisposed)
                     {
                         formTest.AddPoint(deviceState.Value);
-                        formTest.testData.Freq = 10;
+                        formTest.testData.Freq = Protocol.Freq;
                         formTest.Unit = deviceState.CurrUnit;
                         formTest.Scale = deviceState.CurrScale;
                     }
@@ -1068,7 +1068,7 @@ namespace Briberen
                             ctype = deviceState.CellTypes[i];
                             cscale = deviceState.CellScales[i];
                             cint = 0;
-                            // Packs units, type and scale into one int in the ckGetCell layout:
+                            // Packs units, type and scale into one int in the GET_CELL layout:
                             // (units << 24) | (type << 16) | scale. This assumes the scale fits in
                             // 16 bits and the type in 8.
                             cint += cunits;
@@ -1346,15 +1346,15 @@ namespace Briberen
         }
 
         /// <summary>
-        /// Cell type 99 is reported as 'c'. Every other type, including 0 while disconnected, is
-        /// reported as 'p'.
+        /// Cell type CELL_TYPE_C is reported as 'c'. Every other type, including 0 while
+        /// disconnected, is reported as 'p'.
         /// </summary>
         char ISource.Type
         {
             get
             {
                 int type = deviceState.CurrType;
-                if (type == 99) return 'c';
+                if (type == Protocol.CELL_TYPE_C) return 'c';
                 return 'p';
             }
 

@@ -337,19 +337,19 @@ namespace Briberen
 					FormCellSettings formCell = new FormCellSettings();
 					formCell.cbScales.Text = deviceState.CellScales[Index].ToString();
 
-					// Signal type 99 maps to the second entry of the type box, and every other
-					// stored type to the first; saving maps them back to 112 and 99.
-					if (deviceState.CellTypes[Index] == 99)
+					// Type CELL_TYPE_C maps to the second entry of the type box, and every other
+					// stored type to the first; saving maps them back to CELL_TYPE_P and CELL_TYPE_C.
+					if (deviceState.CellTypes[Index] == Protocol.CELL_TYPE_C)
 						formCell.cbTypes.SelectedIndex = 1;
 					else
 						formCell.cbTypes.SelectedIndex = 0;
 
 					// Only unit codes 0 to 3 exist in the unit box; any other code falls back to
 					// the first entry.
-					if (deviceState.CellUnits[Index] == 2 ||
-						 deviceState.CellUnits[Index] == 1 ||
-						 deviceState.CellUnits[Index] == 0 ||
-						 deviceState.CellUnits[Index] == 3)
+					if (deviceState.CellUnits[Index] == Protocol.CELL_UNIT_KG ||
+						 deviceState.CellUnits[Index] == Protocol.CELL_UNIT_KN ||
+						 deviceState.CellUnits[Index] == Protocol.CELL_UNIT_N ||
+						 deviceState.CellUnits[Index] == Protocol.CELL_UNIT_T)
 						formCell.cbUnits.SelectedIndex = deviceState.CellUnits[Index];
 					else
 						formCell.cbUnits.SelectedIndex = 0;
@@ -363,9 +363,9 @@ namespace Briberen
 						tScales = Convert.ToInt32(formCell.cbScales.SelectedItem);
 						tUnits = formCell.cbUnits.SelectedIndex;
 						if (formCell.cbTypes.SelectedIndex == 0)
-							tType = 112;
+							tType = Protocol.CELL_TYPE_P;
 						else
-							tType = 99;
+							tType = Protocol.CELL_TYPE_C;
 
 						// Two cells may not share scale, type and unit. The edited cell is skipped
 						// so it can keep its own values.
@@ -408,9 +408,9 @@ namespace Briberen
 						tScales = Convert.ToInt32(frm.cbScales.SelectedItem);
 						tUnits = frm.cbUnits.SelectedIndex;
 						if (frm.cbTypes.SelectedIndex == 0)
-							tType = 112;
+							tType = Protocol.CELL_TYPE_P;
 						else
-							tType = 99;
+							tType = Protocol.CELL_TYPE_C;
 
 						for (int I = 0; I < deviceState.CellCount; I++)
 						{
@@ -457,9 +457,9 @@ namespace Briberen
 							tScales = Convert.ToInt32(forCell.cbScales.SelectedItem);
 							tUnits = forCell.cbUnits.SelectedIndex;
 							if (forCell.cbTypes.SelectedIndex == 0)
-								tType = 112;
+								tType = Protocol.CELL_TYPE_P;
 							else
-								tType = 99;
+								tType = Protocol.CELL_TYPE_C;
 
 							for (int I = 0; I < deviceState.CellCount; I++)
 							{

@@ -238,7 +238,7 @@ namespace Briberen
             TxPkg.Param4 = Param4;
             TxPkg.Param1 = Param1;
 
-            if (CMD != 1)
+            if (CMD != GET_VALUE)
                 Console.WriteLine(CMD.ToString());
 
             // Crc is cleared before the first serialisation so the checksum is computed over a

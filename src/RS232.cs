@@ -943,7 +943,7 @@ namespace Briberen
                     return RX_COMPLETE;
                 }
             }
-            return 0;
+            return NO_ERR;
         }
         #endregion
 
