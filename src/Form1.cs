@@ -8,7 +8,7 @@ namespace Briberen
 {
     public partial class Form1 : Form
     {
-        Thread td2;
+        Thread drawThread;
         RS232 rs232;
 
         public Form1()
@@ -80,11 +80,11 @@ namespace Briberen
         /// </summary>
         void StatMng_ERxComplete(RS232 sender, string Port, byte[] RxBuf)//nhận trọn gói
         {
-            if (this.td2 == null || td2.IsAlive == false)
+            if (this.drawThread == null || drawThread.IsAlive == false)
             {
-                td2 = new Thread(Operation);
-                td2.Priority = ThreadPriority.Highest;
-                td2.Start(sender);
+                drawThread = new Thread(Operation);
+                drawThread.Priority = ThreadPriority.Highest;
+                drawThread.Start(sender);
             }
         }
 

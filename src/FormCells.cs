@@ -304,12 +304,12 @@ namespace Briberen
 				}
 	
 		}
-		bool bbb = false;
+		bool skipSelectionChanged = false;
 		private void dvgPoints_SelectionChanged(object sender, EventArgs e)
 		{
-			// Fix and Delete set bbb before they move CurrentCell, so the SelectionChanged that
-			// move raises does not overwrite the CurrPoint they have just set.
-			if (bbb) { bbb = false; return; }
+			// Fix and Delete set skipSelectionChanged before they move CurrentCell, so the
+			// SelectionChanged that move raises does not overwrite the CurrPoint they have just set.
+			if (skipSelectionChanged) { skipSelectionChanged = false; return; }
 			// Mono's grid also raises SelectionChanged while it clears its current cell on showing.
 			if (dvgPoints.CurrentCell != null)
 				CurrPoint = dvgPoints.CurrentCell.RowIndex;
@@ -552,7 +552,7 @@ namespace Briberen
 			// CurrPoint stops at the last row, so further captures overwrite that point.
 			if (CurrPoint < deviceState.LinPoints.Length - 1)
 			{
-				bbb = true;
+				skipSelectionChanged = true;
 				CurrPoint++;
 				dvgPoints.CurrentCell = dvgPoints.Rows[CurrPoint].Cells[1];
 			}
@@ -564,7 +564,7 @@ namespace Briberen
 			ChangePoint(CurrPoint, 0);
 			if (CurrPoint > 0)
 			{
-				bbb = true;
+				skipSelectionChanged = true;
 				CurrPoint--;
 				dvgPoints.CurrentCell = dvgPoints.Rows[CurrPoint].Cells[1];
 			}

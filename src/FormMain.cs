@@ -151,11 +151,11 @@ namespace Briberen
 
             ini = new Ini();
             // A null result means no stored settings, so default positions are used instead.
-            Ini ninin = ini.Open();
+            Ini stored = ini.Open();
 
-            if (ninin != null)
+            if (stored != null)
             {
-                ini = ninin;
+                ini = stored;
 
                 // проверить положения окон
                 if (ini.FormMainX + ini.FormMainW >= Screen.PrimaryScreen.WorkingArea.Width)

@@ -171,7 +171,7 @@ namespace Briberen
         [StructLayout(LayoutKind.Sequential, Pack = 1)]
         public struct OVERLAPPED
         {
-            public Int32 interna;
+            public Int32 Internal;
             public Int32 InternalHigh;
             public Int32 Offset;
             public Int32 OffsetHigh;
@@ -413,12 +413,12 @@ namespace Briberen
         //================================================
         private bool Connected = false;
         private int hThread = 0;
-        delegate void D();
+        delegate void ThreadProc();
         /// <summary>
         /// The delegate is kept in a field so the garbage collector cannot collect it while the
         /// native thread started from it is running.
         /// </summary>
-        D d;
+        ThreadProc readPortProc;
         //================================================
 
         public string Port
@@ -640,7 +640,7 @@ namespace Briberen
         }
         #endregion
 
-        #region MyRegion
+        #region Checksum and Sending
 
         /// <summary>
         /// Two's complement of the byte sum. Example: for bytes 0x10 and 0x20 the sum is 0x30 and
@@ -687,26 +687,26 @@ namespace Briberen
 
         private void CreateThreads()
         {
-            d = ReadPort;
+            readPortProc = ReadPort;
             // The managed delegate runs on a raw Win32 thread. Priority 15 is
             // THREAD_PRIORITY_TIME_CRITICAL.
-            this.hThread = CreateThread(0, 0, d, 0, 0, 0);
+            this.hThread = CreateThread(0, 0, readPortProc, 0, 0, 0);
             SetThreadPriority(hThread, 15);
         }
 
         /// <summary>
-        /// start is true while a WaitCommEvent is pending on ovr. Byte receives the event mask once
-        /// that wait completes.
+        /// start is true while a WaitCommEvent is pending on ovr. EventMask receives the event mask
+        /// once that wait completes.
         /// </summary>
         private void ReadPort()
         {
-            int EventMask = 0;
+            int Errors = 0;
             Int32 NumBytesRead = 0;
-            Int32 NumBytesWrited = 0;
+            Int32 NumBytesWritten = 0;
             Int32 result = 0;
             bool flag = false;
             bool start = false;
-            int Byte = 0;
+            int EventMask = 0;
             byte[] tmp;
             tmp = new byte[1];
 
@@ -719,7 +719,7 @@ namespace Briberen
                 {
                     // If WaitCommEvent completes at once, flag is already true and the mask is
                     // handled below without waiting.
-                    flag = (WaitCommEvent(hCom, ref Byte, ref ovr[0]) != 0);
+                    flag = (WaitCommEvent(hCom, ref EventMask, ref ovr[0]) != 0);
                     if (flag == false && (GetLastError() == ERROR_IO_PENDING || !Opened))
                         start = true;
                 }
@@ -753,7 +753,7 @@ namespace Briberen
                 {
                     start = false;
                     // Only EV_RXCHAR leads to a read. An EV_ERR alone reads nothing.
-                    if ((Byte & EV_RXCHAR) != 0)
+                    if ((EventMask & EV_RXCHAR) != 0)
                     {
                         if (ByOne == true)
                         {
@@ -761,10 +761,10 @@ namespace Briberen
                             {
                                 // ClearCommError clears line errors and fills CommStat. Bytes are
                                 // read only when no error was flagged and the queue is not empty.
-                                ClearCommError(hCom, ref EventMask, ref CommStat);
+                                ClearCommError(hCom, ref Errors, ref CommStat);
                                 int cbInQue = CommStat.cbInQue;
                                 NumBytesRead = 0;
-                                if (EventMask == 0 && cbInQue > 0)
+                                if (Errors == 0 && cbInQue > 0)
                                 {
                                     // One byte per call. The loop repeats while a byte was read,
                                     // which drains the queue.
@@ -791,10 +791,10 @@ namespace Briberen
                                                 {
                                                     // The reply reuses ovr and waits for completion
                                                     // before any more bytes are read.
-                                                    flag = !(WriteFile(hCom, Answer, Answer.Length, ref NumBytesWrited, ref ovr[0]) == 0);
+                                                    flag = !(WriteFile(hCom, Answer, Answer.Length, ref NumBytesWritten, ref ovr[0]) == 0);
                                                     if (flag == false && GetLastError() == ERROR_IO_PENDING)
                                                     {
-                                                        flag = !(GetOverlappedResult(hCom, ref ovr[0], ref NumBytesWrited, 1) == 0);
+                                                        flag = !(GetOverlappedResult(hCom, ref ovr[0], ref NumBytesWritten, 1) == 0);
                                                         if (flag == true)
                                                             ResetEvent(ovr[0].hEvent);
                                                     }
@@ -817,8 +817,8 @@ namespace Briberen
                         else
                         {
                             // Bulk mode reads the whole queue in one call, sized by cbInQue.
-                            ClearCommError(hCom, ref EventMask, ref CommStat);
-                            if (EventMask == 0 && CommStat.cbInQue > 0)
+                            ClearCommError(hCom, ref Errors, ref CommStat);
+                            if (Errors == 0 && CommStat.cbInQue > 0)
                             {
                                 tmp = new byte[CommStat.cbInQue];
                                 flag = !(ReadFile(hCom, tmp, CommStat.cbInQue, ref NumBytesRead, ref ovr[0]) == 0);
@@ -840,10 +840,10 @@ namespace Briberen
 
                                             if (Answer != null && Answer.Length != 0)
                                             {
-                                                flag = !(WriteFile(hCom, Answer, Answer.Length, ref NumBytesWrited, ref ovr[0]) == 0);
+                                                flag = !(WriteFile(hCom, Answer, Answer.Length, ref NumBytesWritten, ref ovr[0]) == 0);
                                                 if (flag == false && GetLastError() == ERROR_IO_PENDING)
                                                 {
-                                                    flag = !(GetOverlappedResult(hCom, ref ovr[0], ref NumBytesWrited, 1) == 0);
+                                                    flag = !(GetOverlappedResult(hCom, ref ovr[0], ref NumBytesWritten, 1) == 0);
                                                     if (flag == true)
                                                         ResetEvent(ovr[0].hEvent);
                                                 }

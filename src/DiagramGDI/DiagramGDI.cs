@@ -342,11 +342,11 @@ namespace DiagramGDI {
         private void InitializeComponent() {
             this.Name = "DiagramGDI";
             this.Click += new EventHandler(DiagramGDI_Click);
-            this.Resize += new EventHandler(myDiagram_Resize);
+            this.Resize += new EventHandler(DiagramGDI_Resize);
             this.Load += new EventHandler(DiagramGDI_Load);
-            this.MouseUp += new MouseEventHandler(myDiagram_MouseUp);
-            this.MouseMove += new MouseEventHandler(myDiagram_MouseMove);
-            this.MouseDown += new MouseEventHandler(myDiagram_MouseDown);
+            this.MouseUp += new MouseEventHandler(DiagramGDI_MouseUp);
+            this.MouseMove += new MouseEventHandler(DiagramGDI_MouseMove);
+            this.MouseDown += new MouseEventHandler(DiagramGDI_MouseDown);
         }
         #endregion
 
@@ -394,25 +394,25 @@ namespace DiagramGDI {
             G.DrawRectangle(PenAxes, localRect);
             PenAxes.Dispose();
 
-            string tts, ttt;
+            string xFormat, yFormat;
 
             //По Х
-            int tt1 = -1 * ((int)Math.Ceiling(Math.Log10(worldRect.Width / 5f)) - 1);
-            if (tt1 > 0) {
-                tts = "{0:f" + tt1.ToString() + "}";
+            int xDecimals = -1 * ((int)Math.Ceiling(Math.Log10(worldRect.Width / 5f)) - 1);
+            if (xDecimals > 0) {
+                xFormat = "{0:f" + xDecimals.ToString() + "}";
             } else {
-                tts = "{0:g}";
+                xFormat = "{0:g}";
             }
 
-            tts = "{0:f2}";
+            xFormat = "{0:f2}";
 
             //По Y, на случай автомасштабирования
-            int tt2 = -1 * ((int)(Math.Ceiling(Math.Log10(worldRect.Height / 5f))) - 1);
-            if (tt2 > 0) {
-                ttt = "{0:f" + tt2.ToString() + "}";
+            int yDecimals = -1 * ((int)(Math.Ceiling(Math.Log10(worldRect.Height / 5f))) - 1);
+            if (yDecimals > 0) {
+                yFormat = "{0:f" + yDecimals.ToString() + "}";
 
             } else {
-                ttt = "{0:g}";
+                yFormat = "{0:g}";
             }
 
 
@@ -420,13 +420,13 @@ namespace DiagramGDI {
             // instead. Example: Scale 100 gives two decimals.
             if (worldRect.Height < Scale * 3) {
                 if (Scale >= 1000) {
-                    ttt = "{0:f1}";
+                    yFormat = "{0:f1}";
                 } else if (Scale >= 100) {
-                    ttt = "{0:f2}";
+                    yFormat = "{0:f2}";
                 } else if (Scale >= 10) {
-                    ttt = "{0:f3}";
+                    yFormat = "{0:f3}";
                 } else if (Scale > 0 && Scale < 10) {
-                    ttt = "{0:f4}";
+                    yFormat = "{0:f4}";
                 }
             }
 
@@ -518,14 +518,14 @@ namespace DiagramGDI {
             xaxisstart = (int)Math.Ceiling(worldRect.Left / xmaingridstepdelta);
             xaxisstop = (int)Math.Ceiling(worldRect.Right / xmaingridstepdelta);
 
-            string ttk;
+            string label;
             Font f = new Font("Courier", (float)(int)Math.Ceiling(localScale * 22));
             SizeF s;
             for (int i = xaxisstart; i < xaxisstop; i++) {
 
-                ttk = String.Format(tts, i * xmaingridstepdelta);
+                label = String.Format(xFormat, i * xmaingridstepdelta);
 
-                s = G.MeasureString(ttk, f);
+                s = G.MeasureString(label, f);
 
                 //В обычное состояние
                 p1 = GlobalToLocal(worldRect, localRect, new PointF(i * xmaingridstepdelta, worldRect.Top));
@@ -539,11 +539,11 @@ namespace DiagramGDI {
                 p2.X -= (int)(s.Width / 2);
 
                 if (AllowTop) {
-                    G.DrawString(ttk, f, gridBrush, p1);
+                    G.DrawString(label, f, gridBrush, p1);
                 }
 
                 if (AllowBottom) {
-                    G.DrawString(ttk, f, gridBrush, p2);
+                    G.DrawString(label, f, gridBrush, p2);
                 }
             }
 
@@ -552,9 +552,9 @@ namespace DiagramGDI {
             xaxisstop = (int)Math.Ceiling(worldRect.Bottom / ymaingridstepdelta);
             
             for (int i = xaxisstart; i < xaxisstop; i++) {
-                ttk = String.Format(ttt, i * ymaingridstepdelta);
+                label = String.Format(yFormat, i * ymaingridstepdelta);
 
-                s = G.MeasureString(ttk, f);
+                s = G.MeasureString(label, f);
 
                 p1 = GlobalToLocal(worldRect, localRect, new PointF(worldRect.Left, i * ymaingridstepdelta));
                 p2 = GlobalToLocal(worldRect, localRect, new PointF(worldRect.Right, i * ymaingridstepdelta));
@@ -567,11 +567,11 @@ namespace DiagramGDI {
                 p2.Y -= (int)(s.Height / 2);
 
                 if (AllowLeft) {
-                    G.DrawString(ttk, f, gridBrush, p1);
+                    G.DrawString(label, f, gridBrush, p1);
                 }
 
                 if (AllowRight) {
-                    G.DrawString(ttk, f, gridBrush, p2);
+                    G.DrawString(label, f, gridBrush, p2);
                 }
             }
 
@@ -635,35 +635,35 @@ namespace DiagramGDI {
             Pen PenAxes = new Pen(printGridBrush);
             G.DrawRectangle(PenAxes, printLocalRect);
 
-            string tts, ttt;
+            string xFormat, yFormat;
 
             //По Х
-            int tt1 = -1 * ((int)Math.Ceiling(Math.Log10(worldRect.Width / 5f)) - 1);
-            if (tt1 > 0) {
-                tts = "{0:f" + tt1.ToString() + "}";
+            int xDecimals = -1 * ((int)Math.Ceiling(Math.Log10(worldRect.Width / 5f)) - 1);
+            if (xDecimals > 0) {
+                xFormat = "{0:f" + xDecimals.ToString() + "}";
             } else {
-                tts = "{0:g}";
+                xFormat = "{0:g}";
             }
 
             //По Y
-            int tt2 = -1 * ((int)Math.Ceiling(Math.Log10(worldRect.Height / 5f)) - 1);
-            if (tt2 > 0) {
-                ttt = "{0:f" + tt2.ToString() + "}";
+            int yDecimals = -1 * ((int)Math.Ceiling(Math.Log10(worldRect.Height / 5f)) - 1);
+            if (yDecimals > 0) {
+                yFormat = "{0:f" + yDecimals.ToString() + "}";
             } else {
-                ttt = "{0:g}";
+                yFormat = "{0:g}";
             }
 
-            tts = "{0:f2}";
+            xFormat = "{0:f2}";
 
             if (worldRect.Height < Scale * 3) {
                 if (Scale >= 1000) {
-                    ttt = "{0:f1}";
+                    yFormat = "{0:f1}";
                 } else if (Scale >= 100) {
-                    ttt = "{0:f2}";
+                    yFormat = "{0:f2}";
                 } else if (Scale >= 10) {
-                    ttt = "{0:f3}";
+                    yFormat = "{0:f3}";
                 } else if (Scale > 0 && Scale < 10) {
-                    ttt = "{0:f4}";
+                    yFormat = "{0:f4}";
                 }
             }
 
@@ -751,9 +751,9 @@ namespace DiagramGDI {
             xaxisstart = (int)Math.Ceiling(worldRect.Left / xmaingridstepdelta);
             xaxisstop = (int)Math.Ceiling(worldRect.Right / xmaingridstepdelta);
 
-            string ttk;
-            Font f_1 = new Font("Courier", (float)(int)Math.Ceiling(printScale * 22));
-            SizeF s_1;
+            string label;
+            Font f = new Font("Courier", (float)(int)Math.Ceiling(printScale * 22));
+            SizeF s;
             for (int i = xaxisstart; i < xaxisstop; i++)
             {
                 p1 = GlobalToLocal(worldRect, printLocalRect, new PointF(i * xmaingridstepdelta, worldRect.Top));
@@ -761,16 +761,16 @@ namespace DiagramGDI {
                 p1.Y = printLocalRect.Top;
                 p2.Y = printLocalRect.Bottom;
 
-                ttk = String.Format(tts, i * xmaingridstepdelta);
-                s_1 = G.MeasureString(ttk, f_1);
+                label = String.Format(xFormat, i * xmaingridstepdelta);
+                s = G.MeasureString(label, f);
 
-                p1.X -= (int)(s_1.Width / 2);
-                p1.Y -= (int)(s_1.Height);
-                p2.X -= (int)(s_1.Width / 2);
+                p1.X -= (int)(s.Width / 2);
+                p1.Y -= (int)(s.Height);
+                p2.X -= (int)(s.Width / 2);
 
                 // The print version draws only the bottom X labels and the left Y labels; the
                 // Allow* flags are ignored.
-                G.DrawString(ttk, f_1, printGridBrush, p2);
+                G.DrawString(label, f, printGridBrush, p2);
             }
             
             //Отрисовка вспомогательных меток по Y
@@ -783,26 +783,26 @@ namespace DiagramGDI {
                 p1.X = printLocalRect.Left;
                 p2.X = printLocalRect.Right;
 
-                ttk = String.Format(ttt, i * ymaingridstepdelta);
-                s_1 = G.MeasureString(ttk, f_1);
+                label = String.Format(yFormat, i * ymaingridstepdelta);
+                s = G.MeasureString(label, f);
 
-                p1.Y -= (int)(s_1.Height / 2);
-                p1.X -= (int)(s_1.Width);
-                p2.Y -= (int)(s_1.Height / 2);
+                p1.Y -= (int)(s.Height / 2);
+                p1.X -= (int)(s.Width);
+                p2.Y -= (int)(s.Height / 2);
 
-                G.DrawString(ttk, f_1, printGridBrush, p1);
+                G.DrawString(label, f, printGridBrush, p1);
             }
 
             //Рисуем подписи к координатным осям
 
             //Подпись сверху
-            f_1 = new Font("Courier", (float)(int)Math.Ceiling(24 * printScale), FontStyle.Bold);
-            s_1 = G.MeasureString(XText, f_1);
-            G.DrawString(XText, f_1, printGridBrush, (float)(printLocalRect.Right - ((int)s_1.Width / 2)), (float)(printLocalRect.Bottom + s_1.Height * 1.3));
+            f = new Font("Courier", (float)(int)Math.Ceiling(24 * printScale), FontStyle.Bold);
+            s = G.MeasureString(XText, f);
+            G.DrawString(XText, f, printGridBrush, (float)(printLocalRect.Right - ((int)s.Width / 2)), (float)(printLocalRect.Bottom + s.Height * 1.3));
 
             //Подпись слева
-            s_1 = G.MeasureString(YText, f_1);
-            G.DrawString(YText, f_1, printGridBrush, (float)(printLocalRect.Left - ((int)s_1.Width / 2)), (float)printLocalRect.Top - (s_1.Height * 2));
+            s = G.MeasureString(YText, f);
+            G.DrawString(YText, f, printGridBrush, (float)(printLocalRect.Left - ((int)s.Width / 2)), (float)printLocalRect.Top - (s.Height * 2));
 
         }
 
@@ -843,7 +843,7 @@ namespace DiagramGDI {
             base.OnPaint(pe);
         }
 
-        private void myDiagram_Resize(object sender, EventArgs e) {
+        private void DiagramGDI_Resize(object sender, EventArgs e) {
 
             // The plot sits in the middle 80% of the control, and the 10% margins hold labels and
             // captions. localScale sizes fonts and pens relative to a 1000 px tall control.
@@ -855,7 +855,7 @@ namespace DiagramGDI {
         /// Only the left and right buttons set an action. Other buttons keep the previous one, and
         /// the start point is stored in every case.
         /// </summary>
-        private void myDiagram_MouseDown(object sender, MouseEventArgs e) {
+        private void DiagramGDI_MouseDown(object sender, MouseEventArgs e) {
             if (e.Button == MouseButtons.Left) {
                 this.mouseAction = MouseAction.Scale;
             }
@@ -869,7 +869,7 @@ namespace DiagramGDI {
             Old.Y = e.Y;
         }
         
-        private void myDiagram_MouseMove(object sender, MouseEventArgs e) {
+        private void DiagramGDI_MouseMove(object sender, MouseEventArgs e) {
             //Есть ли низкоуровневый выключатель?
             if (!CanScaleMove) {
                 return;
@@ -931,7 +931,7 @@ namespace DiagramGDI {
             }
         }
 
-        private void myDiagram_MouseUp(object sender, MouseEventArgs e) {
+        private void DiagramGDI_MouseUp(object sender, MouseEventArgs e) {
             mouseAction = MouseAction.None;
         }
 
