@@ -813,7 +813,7 @@ namespace Briberen
                     deviceState.GetFirmWare = true;
                     break;
                 case Protocol.GET_FILTER:
-                    deviceState.FilterState = (RxPkg.Param4 == 0) ? false : true;
+                    deviceState.FilterState = RxPkg.Param4 != 0;
                     deviceState.GetFilterState = true;
                     break;
                 case Protocol.GET_LIGHT:
@@ -821,7 +821,7 @@ namespace Briberen
                     deviceState.GetLightState = true;
                     break;
                 case Protocol.SET_FILTER:
-                    deviceState.FilterState = (RxPkg.Param4 == 0) ? false : true;
+                    deviceState.FilterState = RxPkg.Param4 != 0;
                     deviceState.SetFilterState = true;
                     break;
                 case Protocol.SET_LIGHT:

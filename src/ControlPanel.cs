@@ -567,11 +567,10 @@ namespace Briberen
             {
                 case WM_NCHITTEST:
                     {
-                        IntPtr vp = m.LParam;
                         // LParam carries screen coordinates packed as low word X and high word Y,
                         // each a signed 16-bit value: a monitor left of or above the primary one
                         // gives negative ones.
-                        x = (short)(vp.ToInt64() & 0xffff);
+                        x = (short)(m.LParam.ToInt64() & 0xffff);
                         y = (short)((m.LParam.ToInt64() >> 0x10) & 0xffff);
                         // GetPixel needs client coordinates inside the mask bitmap; the mask is
                         // assumed to be at least the size of the control, otherwise GetPixel
@@ -693,7 +692,7 @@ namespace Briberen
             }
             int xpos;
             xpos = Num.Width;
-            bool bMinus = (f < 0F) ? true : false; 
+            bool bMinus = f < 0F;
             int ex;
             // The scale sets how many decimals follow the dot: 1000 and up gives 1, 100 gives 2,
             // 10 gives 3 and 1..9 gives 4. The value is multiplied by 10^ex and truncated, so

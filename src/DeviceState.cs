@@ -186,7 +186,7 @@ public class DeviceState
     /// </summary>
     public float AdcToReal(int ADC)
     {
-        return ((float)ADC * (float)CurrScale / Base);
+        return (float)ADC * CurrScale / Base;
     }
 
     /// <summary>

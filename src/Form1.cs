@@ -99,7 +99,7 @@ namespace Briberen
             string str = "";
             // The first five bytes of Answer are shown in E6 notation, one per line.
             for (int i = 0; i < 5; i++)
-                str += (rs232.Answer[i]).ToString("E6") + "\r\n";
+                str += rs232.Answer[i].ToString("E6") + "\r\n";
 
             // Invoke blocks until the UI thread has run this block, so g is disposed only after
             // drawing, and the previous picture once the UI thread no longer paints it.
@@ -115,7 +115,6 @@ namespace Briberen
                 // Answer is reversed in place, so each reply goes out in the opposite byte order
                 // to the one before.
                 Array.Reverse(rs232.Answer);
-                rs232.Answer = rs232.Answer;
             }));
             
         }

@@ -96,7 +96,7 @@ namespace Briberen
 				dvgPoints.Rows.Add();
 				// Nominals are percentages of the scale: with CurrScale 500 and a nominal of 20
 				// the row shows 500 * 20 / 100 = 100.
-				float Nom = deviceState.Nominals[I] * deviceState.CurrScale / (float)100;
+				float Nom = deviceState.Nominals[I] * deviceState.CurrScale / 100f;
 				dvgPoints.Rows[I].Cells[0].Value = Nom.ToString(Protocol.GetFormat(deviceState.CurrScale));
 
 				// A stored point of zero counts as not captured, so the value column falls back to
@@ -104,13 +104,13 @@ namespace Briberen
 				if (deviceState.LinPoints[I] != 0)
 					Nom = deviceState.AdcToReal(deviceState.LinPoints[I]);
 				else
-					Nom = (float)(deviceState.Nominals[I]) * (float)(deviceState.CurrScale) / (float)100;
+					Nom = (float)deviceState.Nominals[I] * deviceState.CurrScale / 100f;
 				dvgPoints.Rows[I].Cells[1].Value = Nom.ToString(Protocol.GetFormat(deviceState.CurrScale));
 
 				// Deviation is in percent of the nominal: a value of 102 against a nominal of 100
 				// (20 % of a 500 scale) gives (20.4 - 20) * 100 / 20 = 2.00. A nominal of zero
 				// would divide by zero here and in the two methods below.
-				Nom = (Nom * (float)100.0 / (float)(deviceState.CurrScale) - (deviceState.Nominals[I])) * 100 / (float)(deviceState.Nominals[I]);
+				Nom = (Nom * 100f / deviceState.CurrScale - deviceState.Nominals[I]) * 100 / deviceState.Nominals[I];
 				dvgPoints.Rows[I].Cells[2].Value = Nom.ToString("f2");
 			}
 		}
@@ -329,9 +329,8 @@ namespace Briberen
 					{
 						text = "Шкала содержит данные о калибровке, которые удалятся при изменении парметров!" + Environment.NewLine + "Вы действительно хотите изменить параметры шкалы?";
 						if (MessageBox.Show(text, "Прежупреждение",
-											MessageBoxButtons.YesNo, MessageBoxIcon.Warning) == DialogResult.Yes)
-						{ }
-						else { return; }
+											MessageBoxButtons.YesNo, MessageBoxIcon.Warning) != DialogResult.Yes)
+							return;
 					}
 
 					FormCellSettings formCell = new FormCellSettings();

@@ -58,7 +58,6 @@ namespace Briberen
             Bitmap b;
             Color c;
             int i, j, w, h, l = -1;
-            int k = 0;
 
             w = image.Width;
             h = image.Height;
@@ -81,7 +80,7 @@ namespace Briberen
                     {
                         // A key pixel ends the run: add the strip from l up to, not including, j.
                         // Run 3..6 with key at 7 gives width 4.
-                        if (b.GetPixel(j, i) == c) { k = j; r.Union(new Rectangle(l, i, k - l, 1)); l = -1; }
+                        if (b.GetPixel(j, i) == c) { r.Union(new Rectangle(l, i, j - l, 1)); l = -1; }
                     }
                 }
                 // A run reaching the right edge is closed at w, so the strip is w - l wide.

@@ -363,16 +363,13 @@ namespace DiagramGDI {
             // Every slot up to Count is filled, so DrawLines gets no stray (0,0) points unless a
             // conversion throws.
             Point[] LP = new Point[Count];
-            PointF GP = new PointF();
 
             //Для меньше двух точек не рисуем
             if (Count > 1) {
                 //Переводим буфер глобальных точек в локальные
                 for (i = 0; i < Count; i++) {
                     try {
-                        GP.X = points[i].X;
-                        GP.Y = points[i].Y;
-                        LP[i] = GlobalToLocal(worldRect, localRect, GP);
+                        LP[i] = GlobalToLocal(worldRect, localRect, points[i]);
                     } catch (Exception) {
                         continue;
                     }
@@ -519,7 +516,7 @@ namespace DiagramGDI {
             xaxisstop = (int)Math.Ceiling(worldRect.Right / xmaingridstepdelta);
 
             string label;
-            Font f = new Font("Courier", (float)(int)Math.Ceiling(localScale * 22));
+            Font f = new Font("Courier", (float)Math.Ceiling(localScale * 22));
             SizeF s;
             for (int i = xaxisstart; i < xaxisstop; i++) {
 
@@ -581,7 +578,7 @@ namespace DiagramGDI {
 
             //Подпись сверху
             f.Dispose();
-            f = new Font("Courier", (float)(int)Math.Ceiling(localScale * 24), FontStyle.Bold);
+            f = new Font("Courier", (float)Math.Ceiling(localScale * 24), FontStyle.Bold);
             s = G.MeasureString(XText, f);
             G.DrawString(XText, f, gridBrush, (float)(localRect.Right - ((int)s.Width / 2)), (float)(localRect.Bottom + s.Height * 1.3));
 
@@ -607,16 +604,13 @@ namespace DiagramGDI {
             //Точки в пикселях
             int i;
             Point[] LP = new Point[Count];
-            PointF GP = new PointF();
 
             //Для меньше двух точек не рисуем
             if (Count > 1) {
                 //Переводим буфер глобальных точек в локальные
                 for (i = 0; i < Count; i++) {
                     try {
-                        GP.X = points[i].X;
-                        GP.Y = points[i].Y;
-                        LP[i] = GlobalToLocal(worldRect, printLocalRect, GP);
+                        LP[i] = GlobalToLocal(worldRect, printLocalRect, points[i]);
                     } catch (Exception) {
                         continue;
                     }
@@ -752,7 +746,7 @@ namespace DiagramGDI {
             xaxisstop = (int)Math.Ceiling(worldRect.Right / xmaingridstepdelta);
 
             string label;
-            Font f = new Font("Courier", (float)(int)Math.Ceiling(printScale * 22));
+            Font f = new Font("Courier", (float)Math.Ceiling(printScale * 22));
             SizeF s;
             for (int i = xaxisstart; i < xaxisstop; i++)
             {
@@ -796,7 +790,7 @@ namespace DiagramGDI {
             //Рисуем подписи к координатным осям
 
             //Подпись сверху
-            f = new Font("Courier", (float)(int)Math.Ceiling(24 * printScale), FontStyle.Bold);
+            f = new Font("Courier", (float)Math.Ceiling(24 * printScale), FontStyle.Bold);
             s = G.MeasureString(XText, f);
             G.DrawString(XText, f, printGridBrush, (float)(printLocalRect.Right - ((int)s.Width / 2)), (float)(printLocalRect.Bottom + s.Height * 1.3));
 
@@ -888,10 +882,9 @@ namespace DiagramGDI {
             Old.Y = New.Y;
 
             //Переводим в мировые координаты
-            PointF tPoint = new PointF();
             // Converts the mouse delta in pixels to a world delta. Example: 100 world units over
             // 500 px makes dx=10 equal 2 units.
-            tPoint = LocalToGlobal(worldRect, localRect, new Point(dx, dy));
+            PointF tPoint = LocalToGlobal(worldRect, localRect, new Point(dx, dy));
             tPoint.X -= worldRect.Left;
             // Screen Y grows downward, so after this subtraction a downward drag gives a negative
             // world Y offset; Move then raises worldRect.Y, which drags the view with the cursor.
