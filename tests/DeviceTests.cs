@@ -5,7 +5,7 @@ using NUnit.Framework;
 namespace Briberen.Tests
 {
     /// <summary>
-    /// ASTMDyna and ControlPanel against the stand-in device (J2-J5).
+    /// ASTMDyna and ControlPanel against the stand-in device.
     /// </summary>
     [TestFixture]
     public class DeviceTests : ConnectedTests

@@ -7,7 +7,7 @@ using NUnit.Framework;
 namespace Briberen.Tests
 {
     /// <summary>
-    /// The settings editors, opened from the panel's keys, against the stand-in device (J8-J11).
+    /// The settings editors, opened from the panel's keys, against the stand-in device.
     /// </summary>
     [TestFixture]
     public class EditorTests : ConnectedTests

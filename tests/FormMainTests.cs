@@ -7,7 +7,7 @@ using NUnit.Framework;
 namespace Briberen.Tests
 {
     /// <summary>
-    /// The main window and its panel: start, the key hit map (J1, J5).
+    /// The main window and its panel: start, the key hit map.
     /// </summary>
     [TestFixture]
     public class FormMainTests

@@ -10,8 +10,7 @@ using NUnit.Framework;
 namespace Briberen.Tests
 {
     /// <summary>
-    /// FormMain's context menu and settings file, the Diagram window and the About box (J6, J7,
-    /// J12, J13).
+    /// FormMain's context menu and settings file, the Diagram window and the About box.
     /// </summary>
     [TestFixture]
     public class MenuTests

@@ -69,7 +69,7 @@ namespace Briberen.Tests
     }
 
     /// <summary>
-    /// RS232's public calls on a pseudo-terminal (J16).
+    /// RS232's public calls on a pseudo-terminal.
     /// </summary>
     [TestFixture]
     public class RS232Tests
@@ -213,7 +213,7 @@ namespace Briberen.Tests
     }
 
     /// <summary>
-    /// The StatMng serial test window through its own button (J14).
+    /// The StatMng serial test window through its own button.
     /// </summary>
     [TestFixture]
     public class StatMngTests
