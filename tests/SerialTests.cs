@@ -240,6 +240,8 @@ namespace Briberen.Tests
                 Assert.IsTrue(Helpers.Pump(() => pty.Received.Length == 20 && picture.Image != null && time.Text != "label1", 3000));
                 Image first = picture.Image;
 
+                // A packet that comes while the first is still drawn is not shown.
+                Helpers.Pump(() => !Helpers.Field<Thread>(form, "drawThread").IsAlive, 3000);
                 pty.Write(0xFF, 1, 2, 3, 4, 5, 6, 7);
                 Assert.IsTrue(Helpers.Pump(() => pty.Received.Length == 40, 3000));
                 Assert.IsTrue(form.Visible);
