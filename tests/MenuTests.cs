@@ -120,8 +120,9 @@ namespace Briberen.Tests
                 c.Device.Load("600");
                 Helpers.Pump(1500);
                 int count = Helpers.Field<int>(chart, "Count");
-                PointF last = Helpers.Field<PointF[]>(chart, "points")[count - 1];
-                Assert.AreEqual((count - 1) / 10f, last.X, 1e-4, "10 points a second, x in seconds");
+                PointF[] points = Helpers.Field<PointF[]>(chart, "points");
+                PointF last = points[count - 1];
+                Assert.AreEqual((count - 1) / 10f, last.X - points[0].X, 1e-4, "10 points a second, x in seconds");
                 Assert.That(count, Is.InRange(10, 20));
                 Assert.AreEqual(600f, last.Y);
                 Assert.Greater(Helpers.Field<RectangleF>(chart, "worldRect").Bottom, 600f, "the Y axis grew");
